@@ -1,0 +1,28 @@
+using UnityEngine;
+
+public class PoolObject : MonoBehaviour {
+	public Rigidbody2D objectRigidbody;
+	public Powerup powerup;
+
+	Transform objectRoot;
+	Quaternion startRot;
+	Vector3 startScale;
+
+	/// <summary>
+	/// Must run before the first Reset; stores the parent, world rotation and local scale to
+	/// restore.
+	/// </summary>
+	public void Setup() {
+		objectRoot = transform.parent;
+		startRot = transform.rotation;
+		startScale = transform.localScale;
+	}
+
+	public void Reset() {
+		transform.rotation = startRot;
+		transform.localScale = startScale;
+		transform.SetParent(objectRoot);
+		// Returning to the pool also deactivates the object.
+		gameObject.SetActive(false);
+	}
+}
