@@ -49,7 +49,7 @@ public class CaptureState : MonoBehaviour {
 	/// GIF states use gifCaptureCamera, all others captureCamera; a null cameraRect keeps the
 	/// current rect.
 	/// </summary>
-	public void SetState(State state, Rect? cameraRect) {
+	public void SetState(State state, Rect? cameraRect = null) {
 		Camera cameraUsed;
 		if (state == State.gif || state == State.gifPalette) {
 			cameraUsed = gifCaptureCamera;

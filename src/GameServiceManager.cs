@@ -49,7 +49,7 @@ public class GameServiceManager : Manager
         LoadProgress(false);
     }
 
-    public void IncreaseProgress(AchievementType achievementType, int amount, bool notifyPlayer)
+    public void IncreaseProgress(AchievementType achievementType, int amount, bool notifyPlayer = true)
     {
         int progress = 0;
         if (achievementType == AchievementType.CollectCoins)

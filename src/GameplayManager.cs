@@ -142,7 +142,7 @@ public class GameplayManager : Manager
 
     }
 
-    public void UpdateCoins(int change, Vector2 position, float randomRadius, bool addDelay)
+    public void UpdateCoins(int change, Vector2 position, float randomRadius, bool addDelay = false)
     {
         currentCoins += Mathf.RoundToInt(change * MonetizationManager.Instance.coinMultiplier);
         GameManager.Instance.ChangeCoins(change, false, position, randomRadius, addDelay);

@@ -119,7 +119,7 @@ public class Menu_MainScreen : Menu {
 		}
 
 
-		if(tutorialState != MonetizationManager.TutorialState.none) {
+		if(tutorialState != MonetizationManager.TutorialState.disabled) {
 			bool isEggTutorialStep = tutorialState == MonetizationManager.TutorialState.buyFirstEgg ||
 									 tutorialState == MonetizationManager.TutorialState.hatchFirstEgg;
 

@@ -65,7 +65,7 @@ public class Menu_MainScreen_Alternative_Eggs : Menu_MainScreen_Alternative
     public override void Setup()
     {
         MonetizationManager.EggSlot[] eggSlots = MonetizationManager.Instance.GetEggs();
-        int activeEggs = MonetizationManager.Instance.GetEggsActive();
+        int activeEggs = MonetizationManager.Instance.GetEggsActive(true);
         
         // Egg related
         bool charactersLeftToUnlock = (GameManager.Instance.CharactersLeftToUnlock() - activeEggs) > 0;

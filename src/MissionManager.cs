@@ -268,7 +268,7 @@ public class MissionManager : Manager
 		return currentMissionEnd;
 	}
 
-	public bool CheckMission(int score, int coinsCollected, int eggsHatched, int powerupsUsed)
+	public bool CheckMission(int score, int coinsCollected, int eggsHatched, int powerupsUsed = 0)
 	{
 		if (!HasActiveMission())
 		{

@@ -208,7 +208,7 @@ public class PoolManager : Manager {
     /// With resetParent false the object is only deactivated and keeps its current parent;
     /// otherwise the pooled instance is found by GameObject and its Reset is called.
     /// </summary>
-    public void DeactivateFromPool(GameObject item, ItemType itemType, bool resetParent)
+    public void DeactivateFromPool(GameObject item, ItemType itemType, bool resetParent = true)
     {
         if (item == null)
         {

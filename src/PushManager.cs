@@ -172,7 +172,7 @@ public class PushManager : Manager {
         bool activeEggExists = false;
         for(int i = 0; i < eggs.Length; i++)
         {
-            if(eggs[i].eggType != MonetizationManager.EggType.none)
+            if(eggs[i].eggType != MonetizationManager.EggType.empty)
             {
                 // Earned but unused skip minutes bring the hatch time closer by that many minutes.
                 int minuteDiscount = eggs[i].skipMinutesEarned - eggs[i].skipMinutesUsed;

@@ -136,7 +136,7 @@ public class ResourceManager : Manager {
         resourceLoadQueue.Enqueue(resourceObject);
     }
 
-    public void ResetResource(ResourceObject resourceObject, bool scaleDown)
+    public void ResetResource(ResourceObject resourceObject, bool scaleDown = false)
     {
         // Guards against calls after this manager's object has been destroyed.
         if(!this)

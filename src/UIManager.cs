@@ -262,7 +262,7 @@ public class UIManager : Manager {
     /// When a popup is showing, queue true appends to popupQueue; queue false pops the current one
     /// out and opens the new one once PopupHasPopedOut runs.
     /// </summary>
-    public void PopIn(string popupID, bool queue)
+    public void PopIn(string popupID, bool queue = false)
     {
         if(!popupActive)
         {
