@@ -174,8 +174,6 @@ public class Menu_FreeGift : Menu
 
         GameManager.Instance.ChangeCoins(giftedCoins, true, Vector2.zero, 400);
 
-        // Only the displayed amount is scaled by coinMultiplier; the coins actually granted above
-        // stay unscaled.
         int rewardedCoins = Mathf.RoundToInt(giftedCoins * MonetizationManager.Instance.coinMultiplier);
 
         int minutesToNextGift = MonetizationManager.Instance.GetMinutesToNextGift();

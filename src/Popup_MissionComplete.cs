@@ -60,8 +60,6 @@ public class Popup_MissionComplete : Popup
         int captureSize = Mathf.RoundToInt(1000 * divider);
         captureState.SetState(CaptureState.State.highscore, new Rect(Screen.width * 0.5f - captureSize * 0.5f, Screen.height * 0.5f - captureSize * 0.5f - (210 * divider), captureSize, captureSize));
 
-        // The displayed prize includes the coin multiplier, for example 50 × 2 shows "100"; the
-        // coins actually granted in Tick are a flat 50.
         prizeLabel.text = Language.Get("MISSION_COMPLETE_PRIZE").Replace("<AMOUNT>", (50.0f * MonetizationManager.Instance.coinMultiplier).ToString() + "<nobr> </nobr><sprite name=coin>");
         prizeLabel.gameObject.SetActive(true);
         missionLabel.text = MissionManager.Instance.GetCompletedMissionText();
