@@ -1,0 +1,6 @@
+public enum RecorderState
+{
+    Recording,
+    Paused,
+    PreProcessing
+}
