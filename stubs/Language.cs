@@ -1,0 +1,85 @@
+// Stand-in for the localization asset (Language, LanguageCode): texts come from
+// Resources/Languages/<CODE>.txt beside the build output, one "KEY=text" a line. The chosen language
+// is kept in memory; a key with no text gives the key itself.
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+
+public enum LanguageCode
+{
+    EN,
+    ZH
+}
+
+public static class Language
+{
+    static LanguageCode currentLanguage = LanguageCode.EN;
+    static Dictionary<string, string> texts = null;
+
+    public static string Get(string key)
+    {
+        if (texts == null)
+        {
+            texts = Load(currentLanguage);
+        }
+
+        string text;
+        if (key != null && texts.TryGetValue(key, out text))
+        {
+            return text;
+        }
+        return key;
+    }
+
+    public static LanguageCode CurrentLanguage()
+    {
+        return currentLanguage;
+    }
+
+    public static string[] GetLanguages()
+    {
+        return System.Enum.GetNames(typeof(LanguageCode));
+    }
+
+    // Unknown names are ignored. Every active root object is told with ChangedLanguage(LanguageCode).
+    public static void SwitchLanguage(string language)
+    {
+        LanguageCode code;
+        if (!System.Enum.TryParse(language, true, out code))
+        {
+            return;
+        }
+
+        currentLanguage = code;
+        texts = Load(code);
+
+        foreach (Transform t in Object.FindObjectsOfType<Transform>())
+        {
+            if (t.parent == null)
+            {
+                t.gameObject.BroadcastMessage("ChangedLanguage", code, SendMessageOptions.DontRequireReceiver);
+            }
+        }
+    }
+
+    static Dictionary<string, string> Load(LanguageCode code)
+    {
+        Dictionary<string, string> result = new Dictionary<string, string>();
+        string path = Path.Combine(System.AppContext.BaseDirectory, "Resources", "Languages", code + ".txt");
+        if (!File.Exists(path))
+        {
+            Debug.LogWarning("Language file missing: " + path);
+            return result;
+        }
+
+        foreach (string line in File.ReadAllLines(path))
+        {
+            int split = line.IndexOf('=');
+            if (split > 0)
+            {
+                result[line.Substring(0, split).Trim()] = line.Substring(split + 1);
+            }
+        }
+        return result;
+    }
+}
