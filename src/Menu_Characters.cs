@@ -435,6 +435,10 @@ public class Menu_Characters : Menu
 	    {
 	        cost = MonetizationManager.Instance.specialCharacterCost;
 	    }
+	    if (characters[selectedCharacterIndex].character.isCoinMultiplierCharacter)
+	    {
+	        cost = MonetizationManager.Instance.coinMultiplierCharacterCost;
+	    }
 
 	    // ChangeDiamonds returns false when the balance is too low, in which case nothing is
 	    // unlocked and the diamond shop pops in.

@@ -164,12 +164,12 @@ public class Menu_FreeGift : Menu
             }
             else
             {
-                giftedCoins = rewards[Random.Range(0, rewards.Count - 1)];
+                giftedCoins = rewards[Random.Range(0, rewards.Count)];
             }
         }
         else
         {
-            giftedCoins = rewards[Random.Range(0, rewards.Count - 1)];
+            giftedCoins = rewards[Random.Range(0, rewards.Count)];
         }
 
         GameManager.Instance.ChangeCoins(giftedCoins, true, Vector2.zero, 400);

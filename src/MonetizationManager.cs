@@ -815,6 +815,7 @@ public class MonetizationManager : Manager {
 		nextVideoToWatch = CloudManager.Instance.LoadDateTime ("monetization=nextVideoToWatch", DateTime.UtcNow.AddMinutes(3), false);
 		// The starter pack window runs for one day from the first load when no end time is stored.
 		startPackEndTime = CloudManager.Instance.LoadDateTime ("monetization=startPackEndTime", DateTime.UtcNow.AddDays (1), true);
+		startPackEndTime = CloudManager.Instance.Save (startPackEndTime, "monetization=startPackEndTime", true);
 		
 		starterPackBought = CloudManager.Instance.LoadBool ("monetization=starterPackBought", true);
 		payingUser = CloudManager.Instance.LoadBool ("monetization=payingUser", true);

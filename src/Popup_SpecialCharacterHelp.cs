@@ -185,9 +185,7 @@ public class Popup_SpecialCharacterHelp : Popup
                 {
                     if (backgrounds[i].background.ToString() == character.specialCharacterRequirements.requirementId)
                     {
-                        // This branch counts coinsCollected of the matching background as progress
-                        // toward the platforms goal.
-                        collected = backgrounds[i].coinsCollected;
+                        collected = backgrounds[i].platformsJumped;
 
                         break;
                     }
@@ -206,7 +204,7 @@ public class Popup_SpecialCharacterHelp : Popup
                 icon.transform.localScale = new Vector3(1.5f, 1.5f, 1.5f);
                 icon.transform.localPosition = new Vector3(0f, 80f, 0f);
             }
-            else if (character.specialCharacterRequirements.requirementType == GameManager.SpecialRequirement.Score)
+            else if (character.specialCharacterRequirements.requirementType == GameManager.SpecialRequirement.Highscore)
             {
                 string name = Language.Get(character.specialCharacterRequirements.requirementId.ToUpper());
                 string amount = character.specialCharacterRequirements.requirementAmount.ToString();

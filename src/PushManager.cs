@@ -85,7 +85,7 @@ public class PushManager : Manager {
         }
         // The default of now makes a first-time user immediately eligible to be asked.
         askAgainTimer = CloudManager.Instance.LoadDateTime("push=askAgainTimer", DateTime.UtcNow);
-        hasAskedForPush = CloudManager.Instance.LoadBool("push=shouldAskForPush", false);
+        hasAskedForPush = CloudManager.Instance.LoadBool("push=hasAskedForPush", false);
         SetupPushNotes();
     }
 
@@ -176,8 +176,8 @@ public class PushManager : Manager {
             {
                 // Earned but unused skip minutes bring the hatch time closer by that many minutes.
                 int minuteDiscount = eggs[i].skipMinutesEarned - eggs[i].skipMinutesUsed;
-                // This uses local time, while the gift timers above use UTC.
-                TimeSpan dateFromNow = eggs[i].purchaseTime - DateTime.Now.AddMinutes(minuteDiscount);
+                int waitTime = eggs[i].eggType == MonetizationManager.EggType.golden ? MonetizationManager.Instance.goldenEggWaitTime : MonetizationManager.Instance.regularEggWaitTime;
+                TimeSpan dateFromNow = eggs[i].purchaseTime.AddMinutes(waitTime - minuteDiscount) - DateTime.UtcNow;
                 // Exactly zero seconds counts as neither waiting nor overdue.
                 if(dateFromNow.TotalSeconds > 0)
                 {
