@@ -13,7 +13,7 @@ public class Menu : MonoBehaviour
 	/// Must run before PushIn or PushOut, which read menuAnimations.
 	/// </summary>
 	public virtual void Initialize(){
-		menuAnimations = GetComponentsInChildren<MenuAnimation>(true);
+		menuAnimations = GetComponentsInChildren<MenuAnimation>();
 		for(int i = 0; i < menuAnimations.Length; i++){
 			menuAnimations[i].Initialize();
 		}

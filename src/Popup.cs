@@ -19,7 +19,7 @@ public class Popup : MonoBehaviour
 	
 	public virtual void Initialize(){
 		popupAnimator = GetComponent<Animator>();
-		popupAnimations = GetComponentsInChildren<PopupAnimation>(true);
+		popupAnimations = GetComponentsInChildren<PopupAnimation>();
 		for(int i = 0; i < popupAnimations.Length; i++){
 			popupAnimations[i].Initialize();
 		}

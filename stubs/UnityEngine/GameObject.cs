@@ -117,13 +117,15 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
             List<T> found = new List<T>();
-            Collect(this, includeInactive, found);
+            Collect(this, includeInactive, found, true);
             return found.ToArray();
         }
 
-        static void Collect<T>(GameObject go, bool includeInactive, List<T> found)
+        // The object asked is always searched, as src/ asks objects that UIManager or ResourceManager
+        // hold inactive; below it, a child that is itself inactive is left out with its children.
+        static void Collect<T>(GameObject go, bool includeInactive, List<T> found, bool asked = false)
         {
-            if (!includeInactive && !go.activeInHierarchy) return;
+            if (!includeInactive && !asked && !go.activeSelf) return;
             foreach (Component c in go.components)
                 if (c is T) found.Add((T)(object)c);
             foreach (Transform child in go.ownTransform.children)
