@@ -47,9 +47,12 @@ namespace UnityEngine
             return systemTypeInstance.IsInstanceOfType(go) ? go : null;
         }
 
+        // As in Unity, an asynchronous load is never done in the frame that asks for it.
         public static ResourceRequest LoadAsync<T>(string path) where T : Object
         {
-            return new ResourceRequest { asset = Load(path, typeof(T)), isDone = true };
+            ResourceRequest request = new ResourceRequest { asset = Load(path, typeof(T)) };
+            Engine.nextFrame.Add(() => request.isDone = true);
+            return request;
         }
 
         static void MakeAsset(GameObject go)
