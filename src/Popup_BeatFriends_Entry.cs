@@ -7,7 +7,8 @@ public class Popup_BeatFriends_Entry : MonoBehaviour
 	public TextMeshProUGUI nameLabel;
 
 	/// <summary>
-	/// Without a picture the default "FakeFriends/PLAYER" texture is shown.
+	/// Without a picture the default "FakeFriends/PLAYER" texture is shown. A fake friend's name is
+	/// a language key, as on the leaderboard; other names have no key and show as they are.
 	/// </summary>
 	public void Setup(Texture image, string name)
 	{
@@ -19,6 +20,6 @@ public class Popup_BeatFriends_Entry : MonoBehaviour
 		{
 			profile.texture = Resources.Load("FakeFriends/PLAYER") as Texture;
 		}
-		nameLabel.text = name;
+		nameLabel.text = Language.Get(name);
 	}
 }
