@@ -1,0 +1,65 @@
+using UnityEngine;
+using Xunit;
+
+public class CharactersRulesTest : JobTest
+{
+    static Menu_Characters Menu
+    {
+        get { return Object.FindObjectOfType<Menu_Characters>(); }
+    }
+
+    static int SavedDiamonds()
+    {
+        return CloudManager.Instance.LoadInt("game=diamonds", true);
+    }
+
+    // Models load only near the selection, so the row is walked to the character; a tap hits the
+    // model's root.
+    static void Browse(params string[] ids)
+    {
+        UIManager.Instance.PushIn("MENU_CHARACTERS");
+        Run("wait 1");
+        foreach (string id in ids)
+        {
+            Run("call Menu_Characters.OnClickCharacter " + id + "/..", "wait 0.5");
+        }
+    }
+
+    [Fact]
+    public void CoinMultiplierCharacterCostsWhatItsPriceShows()
+    {
+        GameManager.Instance.ChangeDiamonds(30);
+        Browse("GHOST", "KING");
+        Assert.StartsWith(MonetizationManager.Instance.coinMultiplierCharacterCost + "<", Menu.prizeLabel.text);
+
+        Run("call Menu_Characters.OnClickPurchase", "wait 1");
+
+        Assert.True(GameManager.Instance.GetCharacter("KING").isUnlocked);
+        Assert.Equal(30 - MonetizationManager.Instance.coinMultiplierCharacterCost, SavedDiamonds());
+    }
+
+    [Fact]
+    public void PurchaseWithTooFewDiamondsOpensTheShopAndUnlocksNothing()
+    {
+        GameManager.Instance.ChangeDiamonds(MonetizationManager.Instance.characterCost - 1);
+        Browse("FROG");
+
+        Run("call Menu_Characters.OnClickPurchase", "wait 1");
+
+        Assert.False(GameManager.Instance.GetCharacter("FROG").isUnlocked);
+        Assert.Equal(MonetizationManager.Instance.characterCost - 1, SavedDiamonds());
+        Assert.NotNull(Object.FindObjectOfType<Popup_BuyDiamonds>());
+    }
+
+    [Fact]
+    public void SecretCharacterTipCountsPlatformsForAPlatformsGoal()
+    {
+        // GHOST asks for 15 platforms jumped in the forest.
+        Reopen("background=ForestplatformsJumped", 12, "background=ForestcoinsCollected", 3, "characters=GHOSTTip", true);
+        Browse("GHOST");
+
+        Run("call Menu_Characters.OnClickHelp", "wait 1");
+
+        Assert.Equal("Jump 3 more platforms in the forest", Object.FindObjectOfType<Popup_SpecialCharacterHelp>().goalLabel.text);
+    }
+}

@@ -1,0 +1,43 @@
+using System;
+using Xunit;
+
+public class GiftJobTest : JobTest
+{
+    [Fact]
+    public void TheFreeGiftPaysCoinsAVideoDoublesThemAndTheNextGiftWaitsLonger()
+    {
+        // A gift was had before, so this one is a random reward that a video can double; today's
+        // daily gift, which would take the entry's place, is collected.
+        Reopen("monetization=freeGiftsRecieved", 1, "monetization=nextFreeGift", DateTime.UtcNow.AddMinutes(-1),
+            "monetization=nextDailyGift", DateTime.UtcNow.AddDays(1));
+        ToMainScreen();
+        Assert.True(UnityEngine.GameObject.Find("FREE_GIFT").activeInHierarchy);
+        int coins = GameManager.Instance.GetCoins();
+
+        // The gift's animation event opens it.
+        Run("call Menu_MainScreen.FreeGift", "wait 2", "call Menu_FreeGift.OnClickOpen", "call Menu_FreeGift.GiftOpened", "wait 1");
+        int gift = GameManager.Instance.GetCoins() - coins;
+        Assert.Contains(gift, MonetizationManager.Instance.freeGiftCoinRewards);
+
+        Run("call Menu_FreeGift.OnClickDouble", "wait 1");
+        Assert.Equal(coins + 2 * gift, GameManager.Instance.GetCoins());
+        Assert.InRange(MonetizationManager.Instance.GetTimeToNextGift().TotalMinutes, 59, 60);
+    }
+
+    [Fact]
+    public void TheDailyGiftPaysTheCoinsOfTheStreakDay()
+    {
+        DateTime now = DateTime.UtcNow;
+        Reopen("monetization=freeGiftsRecieved", 1, "monetization=nextDailyGift", now,
+            "monetization=dailyRewardStartDate", now.AddDays(-2));
+        ToMainScreen();
+        Assert.True(UnityEngine.GameObject.Find("DAILY_GIFT").activeInHierarchy);
+        int coins = GameManager.Instance.GetCoins();
+
+        Run("call Menu_MainScreen.DailyGift", "wait 1", "call Popup_DailyGift.OnClickCollect", "wait 2");
+
+        // Day 3 of the streak.
+        Assert.Equal(coins + 40, GameManager.Instance.GetCoins());
+        Assert.Equal("MENU_MAINSCREEN", ActiveMenu);
+    }
+}

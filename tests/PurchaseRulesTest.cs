@@ -1,0 +1,75 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+public class PurchaseRulesTest : JobTest
+{
+    static int SavedDiamonds()
+    {
+        return CloudManager.Instance.LoadInt("game=diamonds", true);
+    }
+
+    static bool Shown<T>() where T : Component
+    {
+        return UnityEngine.Object.FindObjectOfType<T>() != null;
+    }
+
+    static void BuyFirstDiamondPack()
+    {
+        UIManager.Instance.PopIn("POPUP_BUYDIAMONDS");
+        Run("wait 1", "call Popup_BuyDiamonds.OnClickBuy 0", "wait 1");
+    }
+
+    static void BuyStarterPack()
+    {
+        UIManager.Instance.PopIn("POPUP_STARTERPACK");
+        Run("wait 1", "call Popup_StarterPack.OnClickBuy", "wait 1");
+    }
+
+    [Fact]
+    public void OnlyAPaidDiamondPackGrantsItsDiamondsAndTheyAreKept()
+    {
+        BuyFirstDiamondPack();
+        Assert.Equal(0, SavedDiamonds());
+        Assert.False(MonetizationManager.Instance.payingUser);
+        Assert.True(Shown<Popup_BuyDiamonds>());
+
+        Prime31.IAP.testPurchasesPaid = true;
+        Run("call Popup_BuyDiamonds.OnClickBuy 0", "wait 1");
+
+        Assert.Equal(InAppManager.Instance.GetProducts()[0].diamondReward, SavedDiamonds());
+        Assert.True(MonetizationManager.Instance.payingUser);
+        Assert.False(Shown<Popup_BuyDiamonds>());
+        Restart();
+        Assert.Equal(InAppManager.Instance.GetProducts()[0].diamondReward, SavedDiamonds());
+    }
+
+    [Fact]
+    public void PaidStarterPackGrantsItsDiamondsAndCharactersAndEndsTheOffer()
+    {
+        Prime31.IAP.testPurchasesPaid = true;
+
+        BuyStarterPack();
+
+        Assert.Equal(InAppManager.Instance.GetProduct("starterpack").diamondReward, SavedDiamonds());
+        // Three offered characters and the coin doubler, which is then played.
+        Assert.Equal(5, GameManager.Instance.GetCharactersUnlockedCount());
+        Assert.Equal("KING", GameManager.Instance.GetSelectedCharacter().id);
+        Assert.True(MonetizationManager.Instance.starterPackBought);
+        Assert.False(MonetizationManager.Instance.IsStarterPackAvailable());
+    }
+
+    [Fact]
+    public void StarterPackEndTimeHoldsAcrossLaunchesAndTheOfferExpires()
+    {
+        DateTime end = MonetizationManager.Instance.GetStarterPackEndTime();
+        Assert.InRange((end - DateTime.UtcNow).TotalHours, 23.9, 24);
+
+        Reopen();
+        Assert.Equal(end, MonetizationManager.Instance.GetStarterPackEndTime());
+        Assert.True(MonetizationManager.Instance.IsStarterPackAvailable());
+
+        Reopen("monetization=startPackEndTime", DateTime.UtcNow.AddSeconds(-1));
+        Assert.False(MonetizationManager.Instance.IsStarterPackAvailable());
+    }
+}

@@ -1,0 +1,66 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+public class ShareJobsTest : JobTest
+{
+    [Fact]
+    public void SharingTheLastRunSavesItsGifUploadsItAndOpensTheShareSheet()
+    {
+        ToMainScreen();
+        Run("call Menu_MainScreen.OnClickShare", "wait 3");
+        string gif = Path.Combine(Application.persistentDataPath, "FluffyJump.gif");
+        Assert.Equal("GIF", System.Text.Encoding.ASCII.GetString(File.ReadAllBytes(gif), 0, 3));
+
+        string printed = Printed("call Popup_ShareGif.OnClickShare");
+
+        string uploaded = new Uri(Path.Combine(Application.persistentDataPath, "giphy", "FluffyJump.gif")).AbsoluteUri;
+        Assert.Contains("Share sheet text: " + Language.Get("SHARE_GENERIC") + ", url: " + uploaded, printed);
+    }
+
+    [Fact]
+    public void SharingACharacterWritesItsScreenshotAndOpensTheShareSheet()
+    {
+        ToMainScreen();
+        Run("call Menu_MainScreen.OnClickCharacters", "wait 1", "call Menu_Characters.OnClickShare", "wait 1");
+
+        string printed = Printed("call Popup_ShareCharacter.OnClickShare", "wait 0.2");
+
+        string screenshot = Application.persistentDataPath + "/FluffyJump.png";
+        Assert.True(File.Exists(screenshot));
+        Assert.Contains("Share sheet text: " + Language.Get("SHARE_CHARACTER") + ", url: , image: " + screenshot, printed);
+        Assert.Equal("CHICK", GameManager.Instance.GetSharedCharacter().id);
+    }
+
+    [Fact]
+    public void InvitingFriendsByMailFromTheOptionsOpensTheMailAndCountsTheInvite()
+    {
+        // The options button shows from the second session on.
+        Reopen();
+        Run("call Menu_PlayScreen.OnClickOptions", "wait 1", "call Popup_Options.OnClickInviteFriends", "wait 1");
+
+        string printed = Printed("call Popup_InviteFriends.OnClickMail");
+
+        Assert.Contains("Mail subject: " + Language.Get("POPUP_INVITEFRIENDS_MESSAGETITLE")
+            + ", body: " + Language.Get("POPUP_INVITEFRIENDS_MESSAGEBODY"), printed);
+        Assert.True(CloudManager.Instance.LoadBool("monetization=hasInvitedFriends", true));
+    }
+
+    [Fact]
+    public void BeatingAFriendShowsThePopupAndSharesTheScoreWithThatFriend()
+    {
+        // Best 12 so far and a cannon to 26: the run passes Clara (25) alone. The secret character
+        // is owned already, so its unlock popup does not come first.
+        Reopen("game=highscore", 12, "monetization=cannonRange", 26, "characters=GHOSTUnlocked", true);
+        Run("call Menu_PlayScreen.OnClickSkipTo", "wait 1", "call Popup_UseCannon.OnClickTutorial", "wait 6");
+        Jump(false);
+        Run("wait 2", "call Menu_Continue.OnClickClose", "wait 8");
+        Assert.Equal("Clara", UnityEngine.Object.FindObjectOfType<Popup_BeatFriend>().entry.nameLabel.text);
+
+        string printed = Printed("call Popup_BeatFriend.OnClickShare", "wait 1");
+
+        Assert.Contains("Facebook request: " + Language.Get("SHARE_HIGHSCORE").Replace("<HIGHSCORE>", "26"), printed);
+        Assert.Null(UnityEngine.Object.FindObjectOfType<Popup_BeatFriend>());
+    }
+}
