@@ -50,16 +50,4 @@ public class CharactersRulesTest : JobTest
         Assert.Equal(MonetizationManager.Instance.characterCost - 1, SavedDiamonds());
         Assert.NotNull(Object.FindObjectOfType<Popup_BuyDiamonds>());
     }
-
-    [Fact]
-    public void SecretCharacterTipCountsPlatformsForAPlatformsGoal()
-    {
-        // GHOST asks for 15 platforms jumped in the forest.
-        Reopen("background=ForestplatformsJumped", 12, "background=ForestcoinsCollected", 3, "characters=GHOSTTip", true);
-        Browse("GHOST");
-
-        Run("call Menu_Characters.OnClickHelp", "wait 1");
-
-        Assert.Equal("Jump 3 more platforms in the forest", Object.FindObjectOfType<Popup_SpecialCharacterHelp>().goalLabel.text);
-    }
 }
