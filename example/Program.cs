@@ -1,4 +1,5 @@
 using System;
+using UnityEngine;
 
 /// <summary>
 /// Starts the game and reads commands from standard input, one a line, until quit or end of input.
@@ -16,5 +17,6 @@ public static class Program
                 break;
             }
         }
+        Engine.Quit();
     }
 }

@@ -8,8 +8,8 @@ using UnityEngine;
 /// </summary>
 public static class SceneValues
 {
-    public const string followUrl = "https://www.example.com/fluffyjump";
-    public const string gameUrl = "https://www.example.com/fluffyjump/get";
+    public const string followUrl = "https://www.example.com/game";
+    public const string gameUrl = "https://www.example.com/game/get";
 
     /// <summary>
     /// RANDOM first, the starting character, four regular ones to hatch, a secret one earned by
@@ -70,8 +70,8 @@ public static class SceneValues
     {
         InAppManager.Product product = new InAppManager.Product();
         product.universalId = id;
-        product.iOSid = "com.example.fluffyjump." + id;
-        product.androidId = "com.example.fluffyjump." + id;
+        product.iOSid = "com.example.game." + id;
+        product.androidId = "com.example.game." + id;
         product.diamondReward = diamonds;
         product.coinReward = coins;
         product.isStarterPack = starterPack;

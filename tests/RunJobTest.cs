@@ -79,8 +79,7 @@ public class RunJobTest : JobTest
         Assert.NotNull(Object.FindObjectOfType<Popup_NewHighscore>());
 
         string printed = Printed("call Popup_NewHighscore.OnClickShare", "wait 0.5");
-        string screenshot = Path.Combine(Application.persistentDataPath, "FluffyJump.png");
-        Assert.True(File.Exists(screenshot));
+        string screenshot = Assert.Single(Directory.GetFiles(Application.persistentDataPath, "*.png"));
         Assert.Contains("Share sheet text: " + Language.Get("SHARE_HIGHSCORE").Replace("<HIGHSCORE>", "1"), printed);
         Assert.Contains("image: " + screenshot, printed);
     }

@@ -10,12 +10,12 @@ public class ShareJobsTest : JobTest
     {
         ToMainScreen();
         Run("call Menu_MainScreen.OnClickShare", "wait 3");
-        string gif = Path.Combine(Application.persistentDataPath, "FluffyJump.gif");
+        string gif = Assert.Single(Directory.GetFiles(Application.persistentDataPath, "*.gif"));
         Assert.Equal("GIF", System.Text.Encoding.ASCII.GetString(File.ReadAllBytes(gif), 0, 3));
 
         string printed = Printed("call Popup_ShareGif.OnClickShare");
 
-        string uploaded = new Uri(Path.Combine(Application.persistentDataPath, "giphy", "FluffyJump.gif")).AbsoluteUri;
+        string uploaded = new Uri(Path.Combine(Application.persistentDataPath, "giphy", Path.GetFileName(gif))).AbsoluteUri;
         Assert.Contains("Share sheet text: " + Language.Get("SHARE_GENERIC") + ", url: " + uploaded, printed);
     }
 
@@ -27,8 +27,7 @@ public class ShareJobsTest : JobTest
 
         string printed = Printed("call Popup_ShareCharacter.OnClickShare", "wait 0.2");
 
-        string screenshot = Application.persistentDataPath + "/FluffyJump.png";
-        Assert.True(File.Exists(screenshot));
+        string screenshot = Assert.Single(Directory.GetFiles(Application.persistentDataPath, "*.png"));
         Assert.Contains("Share sheet text: " + Language.Get("SHARE_CHARACTER") + ", url: , image: " + screenshot, printed);
         Assert.Equal("CHICK", GameManager.Instance.GetSharedCharacter().id);
     }

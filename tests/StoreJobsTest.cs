@@ -11,7 +11,7 @@ public class StoreJobsTest : JobTest
 
         string printed = Printed("call Popup_StarterPack.OnClickBuy", "wait 1");
 
-        Assert.Contains("Purchase of com.example.fluffyjump.starterpack not paid", printed);
+        Assert.Contains("Purchase of com.example.game.starterpack not paid", printed);
         Assert.False(MonetizationManager.Instance.starterPackBought);
         Assert.False(GameManager.Instance.GetCharacter("KING").isUnlocked);
     }
@@ -24,7 +24,7 @@ public class StoreJobsTest : JobTest
 
         string printed = Printed("call Popup_CoinDoubler.OnClickBuy", "wait 1");
 
-        Assert.Contains("Purchase of com.example.fluffyjump.coindoubler not paid", printed);
+        Assert.Contains("Purchase of com.example.game.coindoubler not paid", printed);
         Assert.False(GameManager.Instance.GetCharacter("KING").isUnlocked);
         Assert.Equal(1f, MonetizationManager.Instance.coinMultiplier);
     }
@@ -37,7 +37,7 @@ public class StoreJobsTest : JobTest
 
         string printed = Printed("call Popup_BuyDiamonds.OnClickBuy 0", "wait 1");
 
-        Assert.Contains("Purchase of com.example.fluffyjump.coins_small not paid", printed);
+        Assert.Contains("Purchase of com.example.game.coins_small not paid", printed);
         Assert.Equal(0, GameManager.Instance.GetCoins());
         Assert.Equal("POPUP_BUYCOINS", UnityEngine.Object.FindObjectOfType<Popup_BuyDiamonds>().popupID);
     }

@@ -93,6 +93,12 @@ namespace UnityEngine
             }
         }
 
+        // The host's end of the game: every live behaviour gets OnApplicationQuit, as in Unity.
+        public static void Quit()
+        {
+            Call("OnApplicationQuit");
+        }
+
         static void CallStart()
         {
             foreach (MonoBehaviour mb in Behaviours())
