@@ -155,12 +155,12 @@ public class GameManager : Manager {
 
 		// Friends whose score lies between the old best and this run's score.
 		List<FacebookManager.ScoreEntry> beatenFriends = new List<FacebookManager.ScoreEntry> ();
-		List<FacebookManager.ScoreEntry> entries = FacebookManager.Instance.GetScoreEntries (true, true);
+		// The entries come highest first.
+		List<FacebookManager.ScoreEntry> entries = FacebookManager.Instance.GetScoreEntries (false, true);
 		for (int i = 0; i < entries.Count; i++) {
-			if (!entries [i].isPlayer && !entries [i].isInvite && entries [i].score > lastHighscore && entries [i].score < score)
+			if (!entries [i].isInvite && entries [i].score > lastHighscore && entries [i].score < score)
 				beatenFriends.Add (entries [i]);
 		}
-		beatenFriends.Sort ((a, b) => b.score.CompareTo (a.score));
 		FacebookManager.Instance.beatenFriends = beatenFriends;
 
 		bool missionCompleted = MissionManager.Instance.CheckMission (score, coinsCollected, 0, powerupsUsed);
@@ -291,6 +291,9 @@ public class GameManager : Manager {
 			PickRandomCharacter ();
 		Messenger.Broadcast<GameEvent> ("Game Event", GameEvent.SelectedCharacter);
 	}
+	/// <summary>
+	/// Callers that sell the character write the save to disk themselves once the purchase is done.
+	/// </summary>
 	public void UnlockCharacter (string id, bool purchased = false) {
 		Character character = GetCharacter (id);
 		if (character == null)
@@ -300,9 +303,6 @@ public class GameManager : Manager {
 			MonetizationManager.Instance.coinMultiplier = 2;
 		GameServiceManager.Instance.IncreaseProgress (GameServiceManager.AchievementType.UnlockCharacters, 1);
 		Messenger.Broadcast<GameEvent> ("Game Event", GameEvent.UnlockedCharacter);
-		// A bought character is written to disk at once.
-		if (purchased)
-			CloudManager.Instance.SaveToDisk ();
 	}
 	public void UnlockSpecialCharacterTip (Character character) {
 		character.ownsUnlockTip = CloudManager.Instance.Save (true, "characters=" + character.id + "Tip", true);

@@ -116,26 +116,18 @@ public class HUD : Manager
         for (int i = 0; i < entries.Count; i++)
         {
             FacebookManager.ScoreEntry entry = entries[i];
-            if (entry.isPlayer || entry.isInvite || entry.score <= 0)
+            if (entry.isInvite || entry.score <= 0)
             {
                 continue;
             }
 
-            // Fake friends load their picture by name and use it as a language key, as on the
-            // leaderboard.
-            if (entry.isFakeFriend)
+            Texture picture = null;
+            if (!string.IsNullOrEmpty(entry.id))
             {
-                worldScores.Add(CreateWorldScore(entry.score, Language.Get(entry.name), Resources.Load("FakeFriends/" + entry.name) as Texture, false));
+                FacebookManager.Instance.friendImages.TryGetValue(entry.id, out picture);
             }
-            else
-            {
-                Texture picture = null;
-                if (!string.IsNullOrEmpty(entry.id))
-                {
-                    FacebookManager.Instance.friendImages.TryGetValue(entry.id, out picture);
-                }
-                worldScores.Add(CreateWorldScore(entry.score, entry.name, picture, false));
-            }
+            // A fake friend's name is a language key, as on the leaderboard.
+            worldScores.Add(CreateWorldScore(entry.score, entry.isFakeFriend ? Language.Get(entry.name) : entry.name, picture, false));
         }
     }
 
