@@ -8,14 +8,11 @@ namespace UnityEngine
     {
         readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
         readonly Dictionary<string, float> floats = new Dictionary<string, float>();
-        readonly HashSet<string> triggers = new HashSet<string>();
         string stateName = "";
         float normalizedTime;
 
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
         public float speed { get; set; } = 1f;
-        // The last trigger set, for the host to read.
-        public string lastTrigger { get; private set; }
 
         public bool isInitialized { get { return runtimeAnimatorController != null && gameObject.activeInHierarchy; } }
 
@@ -24,13 +21,8 @@ namespace UnityEngine
         public void SetFloat(string name, float value) { floats[name] = value; }
         public float GetFloat(string name) { float value; return floats.TryGetValue(name, out value) ? value : 0f; }
 
-        public void SetTrigger(string name)
-        {
-            triggers.Add(name);
-            lastTrigger = name;
-        }
-
-        public bool GetTrigger(string name) { return triggers.Contains(name); }
+        // No transition runs, so a trigger has nothing to start.
+        public void SetTrigger(string name) { }
 
         public void Play(string stateName, int layer, float normalizedTime)
         {
@@ -55,14 +47,9 @@ namespace UnityEngine
 
         internal static void AdvanceAll(float deltaTime)
         {
-            foreach (GameObject go in Engine.objects.ToArray())
-                if (go.activeInHierarchy)
-                    foreach (Component c in go.components)
-                    {
-                        Animator a = c as Animator;
-                        if ((object)a != null && a.enabled && a.runtimeAnimatorController != null)
-                            a.normalizedTime += deltaTime * a.speed / a.StateLength();
-                    }
+            foreach (Animator a in FindObjectsOfType<Animator>())
+                if (a.enabled && a.runtimeAnimatorController != null)
+                    a.normalizedTime += deltaTime * a.speed / a.StateLength();
         }
     }
 

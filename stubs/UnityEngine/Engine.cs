@@ -28,7 +28,6 @@ namespace UnityEngine
             Time.frameCount++;
             Time.frameDelta = seconds;
             Time.now += seconds;
-            Time.realtimeSinceStartup = (float)Time.now;
             Action[] pending = nextFrame.ToArray();
             nextFrame.Clear();
             foreach (Action action in pending) action();
@@ -158,12 +157,13 @@ namespace UnityEngine
         // Calls a method by name, as Unity does; an exception is logged and the frame goes on.
         internal static bool Call(MonoBehaviour mb, string name, bool hasArgument = false, object argument = null)
         {
-            MethodInfo m = Find(mb.GetType(), name, hasArgument ? 1 : 0);
-            if (m == null && hasArgument) m = Find(mb.GetType(), name, 0);
+            MethodInfo m = hasArgument ? Find(mb.GetType(), name, 1) : null;
+            object[] arguments = m != null ? new object[] { argument } : null;
+            if (m == null) m = Find(mb.GetType(), name, 0);
             if (m == null) return false;
             try
             {
-                m.Invoke(mb, m.GetParameters().Length == 1 ? new object[] { argument } : null);
+                m.Invoke(mb, arguments);
             }
             catch (TargetInvocationException e)
             {
@@ -283,10 +283,8 @@ namespace UnityEngine
                 c.owner.components.Remove(c);
                 if (c is MonoBehaviour)
                 {
-                    MonoBehaviour mb = (MonoBehaviour)c;
-                    if (mb.live) { mb.live = false; Call(mb, "OnDisable"); }
-                    StopCoroutines(mb);
-                    if (mb.awoken) Call(mb, "OnDestroy");
+                    DisableBehaviour((MonoBehaviour)c);
+                    DestroyBehaviour((MonoBehaviour)c);
                 }
                 c.destroyed = true;
             }
@@ -299,24 +297,25 @@ namespace UnityEngine
         static void Disable(GameObject go)
         {
             foreach (Component c in go.components.ToArray())
-            {
-                MonoBehaviour mb = c as MonoBehaviour;
-                if ((object)mb != null && mb.live) { mb.live = false; Call(mb, "OnDisable"); }
-            }
+                if (c is MonoBehaviour) DisableBehaviour((MonoBehaviour)c);
             foreach (Transform child in go.transform.children.ToArray()) Disable(child.gameObject);
+        }
+
+        static void DisableBehaviour(MonoBehaviour mb)
+        {
+            if (mb.live) { mb.live = false; Call(mb, "OnDisable"); }
+        }
+
+        static void DestroyBehaviour(MonoBehaviour mb)
+        {
+            StopCoroutines(mb);
+            if (mb.awoken) Call(mb, "OnDestroy");
         }
 
         static void DestroyTree(GameObject go)
         {
             foreach (Component c in go.components.ToArray())
-            {
-                MonoBehaviour mb = c as MonoBehaviour;
-                if ((object)mb != null)
-                {
-                    StopCoroutines(mb);
-                    if (mb.awoken) Call(mb, "OnDestroy");
-                }
-            }
+                if (c is MonoBehaviour) DestroyBehaviour((MonoBehaviour)c);
             foreach (Transform child in go.transform.children.ToArray()) DestroyTree(child.gameObject);
             go.destroyed = true;
             foreach (Component c in go.components) c.destroyed = true;

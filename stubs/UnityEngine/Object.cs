@@ -41,9 +41,16 @@ namespace UnityEngine
 
         public static void DontDestroyOnLoad(Object target)
         {
-            GameObject go = target as GameObject;
-            if ((object)go == null && target is Component) go = ((Component)target).gameObject;
+            GameObject go = GameObjectOf(target);
             if (go) go.transform.root.gameObject.keepOnLoad = true;
+        }
+
+        // A GameObject itself, or a component's object; null for any other object.
+        internal static GameObject GameObjectOf(Object obj)
+        {
+            GameObject go = obj as GameObject;
+            if ((object)go == null && obj is Component) go = ((Component)obj).gameObject;
+            return go;
         }
 
         public static T FindObjectOfType<T>() where T : Object
@@ -76,8 +83,7 @@ namespace UnityEngine
         static Object Clone(Object original, Transform parent, bool atPose, Vector3 position, Quaternion rotation)
         {
             if (!original) throw new ArgumentException("The Object you want to instantiate is null.");
-            GameObject source = original as GameObject;
-            if ((object)source == null && original is Component) source = ((Component)original).gameObject;
+            GameObject source = GameObjectOf(original);
             if ((object)source == null)
             {
                 Object copy = (Object)original.MemberwiseClone();

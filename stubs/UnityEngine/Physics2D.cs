@@ -113,9 +113,10 @@ namespace UnityEngine
                     Collider2D a = colliders[i], b = colliders[j];
                     Rigidbody2D bodyA = a.attachedRigidbody, bodyB = b.attachedRigidbody;
                     if ((bodyA == null && bodyB == null) || (bodyA != null && bodyA == bodyB) || !Overlap(a, b)) continue;
-                    Collider2D[] pair = Find(touching, a, b) ?? new Collider2D[] { a, b };
+                    Collider2D[] known = Find(touching, a, b);
+                    Collider2D[] pair = known ?? new Collider2D[] { a, b };
                     now.Add(pair);
-                    if (Find(touching, a, b) == null) Contact(pair, "Enter");
+                    if (known == null) Contact(pair, "Enter");
                 }
             List<Collider2D[]> ended = new List<Collider2D[]>();
             foreach (Collider2D[] pair in touching)
@@ -175,14 +176,9 @@ namespace UnityEngine
         {
             if (!self || !self.gameObject.activeInHierarchy) return;
             Rigidbody2D body = self.attachedRigidbody;
-            SendTo(self.gameObject, message, argument);
-            if (body != null && body.gameObject != self.gameObject) SendTo(body.gameObject, message, argument);
-        }
-
-        static void SendTo(GameObject go, string message, object argument)
-        {
-            foreach (Component c in go.components.ToArray())
-                if (c is MonoBehaviour && !c.destroyed) Engine.Call((MonoBehaviour)c, message, true, argument);
+            Engine.SendMessage(self.gameObject, message, true, argument, SendMessageOptions.DontRequireReceiver);
+            if (body != null && body.gameObject != self.gameObject)
+                Engine.SendMessage(body.gameObject, message, true, argument, SendMessageOptions.DontRequireReceiver);
         }
 
         internal static void Clear() { touching.Clear(); }

@@ -33,13 +33,12 @@ namespace UnityEngine
             else if (systemTypeInstance == typeof(Object)) return null;
             else
             {
-                asset = (Object)RuntimeHelpers.GetUninitializedObject(systemTypeInstance);
-                if (systemTypeInstance.GetConstructor(Type.EmptyTypes) != null) asset = (Object)Activator.CreateInstance(systemTypeInstance);
+                asset = (Object)(systemTypeInstance.GetConstructor(Type.EmptyTypes) != null
+                    ? Activator.CreateInstance(systemTypeInstance) : RuntimeHelpers.GetUninitializedObject(systemTypeInstance));
                 asset.name = path;
                 return asset;
             }
-            GameObject go = asset as GameObject;
-            if ((object)go == null && asset is Component) go = ((Component)asset).gameObject;
+            GameObject go = Object.GameObjectOf(asset);
             if ((object)go == null) return systemTypeInstance.IsInstanceOfType(asset) ? asset : null;
             MakeAsset(go);
             if (typeof(Component).IsAssignableFrom(systemTypeInstance))

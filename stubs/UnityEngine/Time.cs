@@ -11,7 +11,7 @@ namespace UnityEngine
         public static float deltaTime { get { return inFixedStep ? fixedDeltaTime : frameDelta; } }
         public static float fixedTime { get { return (float)fixedNow; } }
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float realtimeSinceStartup { get; internal set; }
+        public static float realtimeSinceStartup { get { return (float)now; } }
         public static int frameCount { get; internal set; }
 
         internal static void Clear()
@@ -20,7 +20,6 @@ namespace UnityEngine
             frameDelta = 0;
             inFixedStep = false;
             fixedDeltaTime = 0.02f;
-            realtimeSinceStartup = 0;
             frameCount = 0;
         }
     }
