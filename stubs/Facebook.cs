@@ -13,7 +13,6 @@ namespace Facebook.Unity
     {
         string Error { get; }
         bool Cancelled { get; }
-        string RawResult { get; }
     }
 
     public interface ILoginResult : IResult
@@ -23,8 +22,6 @@ namespace Facebook.Unity
 
     public interface IAppRequestResult : IResult
     {
-        string RequestID { get; }
-        IEnumerable<string> To { get; }
     }
 
     public class AccessToken
@@ -37,10 +34,7 @@ namespace Facebook.Unity
     {
         public string Error { get; set; }
         public bool Cancelled { get { return true; } }
-        public string RawResult { get { return "{\"cancelled\":true}"; } }
         public AccessToken AccessToken { get { return null; } }
-        public string RequestID { get { return null; } }
-        public IEnumerable<string> To { get { return new string[0]; } }
     }
 
     public static class FB

@@ -13,13 +13,11 @@ public class GIPHYManager
 
     private string url = null;
     private bool failed = false;
-    private float progress = 0.0f;
 
     public void uploadGIF(string filePath)
     {
         url = null;
         failed = !File.Exists(filePath);
-        progress = 0.0f;
 
         if (failed)
         {
@@ -32,7 +30,6 @@ public class GIPHYManager
             string target = Path.Combine(folder, Path.GetFileName(filePath));
             File.Copy(filePath, target, true);
             url = new Uri(target).AbsoluteUri;
-            progress = 1.0f;
             Debug.Log("GIF uploaded: " + url);
         }
 
@@ -44,7 +41,7 @@ public class GIPHYManager
 
     public float GetProgress()
     {
-        return progress;
+        return url != null ? 1.0f : 0.0f;
     }
 
     public string GetUrl()

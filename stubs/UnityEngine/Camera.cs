@@ -19,8 +19,6 @@ namespace UnityEngine
 
     public sealed class Camera : Behaviour
     {
-        // Projection is always orthographic here; the flag is kept for callers that set it.
-        public bool orthographic = true;
         public float orthographicSize = 5f;
         public float nearClipPlane = 0.3f;
         public RenderTexture targetTexture;
@@ -93,13 +91,6 @@ namespace UnityEngine
         {
             Rect r = pixelRect;
             return ViewportToWorldPoint(new Vector3((position.x - r.x) / r.width, (position.y - r.y) / r.height, position.z));
-        }
-
-        public Vector3 WorldToScreenPoint(Vector3 position)
-        {
-            Rect r = pixelRect;
-            Vector3 v = WorldToViewportPoint(position);
-            return new Vector3(r.x + v.x * r.width, r.y + v.y * r.height, v.z);
         }
     }
 }

@@ -132,7 +132,11 @@ namespace UnityEngine
 
         public static Quaternion Lerp(Quaternion a, Quaternion b, float t)
         {
-            t = Mathf.Clamp01(t);
+            return LerpUnclamped(a, b, Mathf.Clamp01(t));
+        }
+
+        static Quaternion LerpUnclamped(Quaternion a, Quaternion b, float t)
+        {
             if (Dot(a, b) < 0f)
                 b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
             return Normalize(new Quaternion(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t));
@@ -149,7 +153,7 @@ namespace UnityEngine
                 d = -d;
             }
             if (d > 0.9995f)
-                return Normalize(new Quaternion(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t));
+                return LerpUnclamped(a, b, t);
             double theta = Math.Acos(d);
             float sa = (float)(Math.Sin((1 - t) * theta) / Math.Sin(theta));
             float sb = (float)(Math.Sin(t * theta) / Math.Sin(theta));

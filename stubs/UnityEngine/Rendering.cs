@@ -10,17 +10,15 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        public Shader shader;
         public int renderQueue = 2000;
-        // Values handed to the shader by name.
-        public readonly Dictionary<string, object> properties = new Dictionary<string, object>();
 
         public Material() { }
 
-        public Material(Shader shader) { this.shader = shader; }
+        public Material(Shader shader) { }
 
-        public void SetTexture(string name, Texture value) { properties[name] = value; }
-        public void SetVector(string name, Vector4 value) { properties[name] = value; }
+        // Nothing is drawn, so shader values go nowhere.
+        public void SetTexture(string name, Texture value) { }
+        public void SetVector(string name, Vector4 value) { }
     }
 
     public sealed class Sprite : Object
