@@ -205,14 +205,11 @@ public static class Host
         if (GameplayManager.Instance && LevelManager.Instance && LevelManager.Instance.player)
         {
             Vector3 player = LevelManager.Instance.player.transform.position;
-            int row = GameplayManager.Instance.GetScore() + 1;
             text.Append(string.Format(CultureInfo.InvariantCulture, "  player: x {0:0.00} y {1:0.00}", player.x, player.y));
-            foreach (Platform platform in UnityEngine.Object.FindObjectsOfType<Platform>())
+            Platform platform = NextPlatform();
+            if (platform)
             {
-                if (Mathf.RoundToInt(platform.GetTarget().y / 2f) == row)
-                {
-                    text.Append(string.Format(CultureInfo.InvariantCulture, "  next platform: x {0:0.00} y {1:0.00}", platform.transform.position.x, platform.transform.position.y));
-                }
+                text.Append(string.Format(CultureInfo.InvariantCulture, "  next platform: x {0:0.00} y {1:0.00}", platform.transform.position.x, platform.transform.position.y));
             }
             text.AppendLine();
         }
@@ -324,6 +321,22 @@ public static class Host
             return value != null;
         }
         return false;
+    }
+
+    /// <summary>
+    /// The platform of the row above the score, where the next jump goes; null when none is placed.
+    /// </summary>
+    public static Platform NextPlatform()
+    {
+        int row = GameplayManager.Instance.GetScore() + 1;
+        foreach (Platform platform in UnityEngine.Object.FindObjectsOfType<Platform>())
+        {
+            if (Mathf.RoundToInt(platform.GetTarget().y / 2f) == row)
+            {
+                return platform;
+            }
+        }
+        return null;
     }
 
     /// <summary>

@@ -24,7 +24,6 @@ public static class SceneBuilder
     /// </summary>
     public static void Register()
     {
-        roots = new List<GameObject>();
         Prefabs.Register();
         SceneManager.Register(sceneName, Build);
     }

@@ -13,7 +13,7 @@ public class CharacterJobTest : JobTest
             "call Menu_Characters.OnClickPurchase", "wait 1", "call Menu_Characters.OnClickUse", "wait 2");
 
         Assert.True(GameManager.Instance.GetCharacter("FROG").isUnlocked);
-        Assert.Equal(0, CloudManager.Instance.LoadInt("game=diamonds", true));
+        Assert.Equal(0, SavedDiamonds());
         Assert.Equal("MENU_PLAYSCREEN", ActiveMenu);
         Assert.Equal("FROG", GameManager.Instance.GetSelectedCharacter().id);
         Assert.Equal("FROG(Clone)", LevelManager.Instance.player.character.name);

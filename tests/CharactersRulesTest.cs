@@ -8,11 +8,6 @@ public class CharactersRulesTest : JobTest
         get { return Object.FindObjectOfType<Menu_Characters>(); }
     }
 
-    static int SavedDiamonds()
-    {
-        return CloudManager.Instance.LoadInt("game=diamonds", true);
-    }
-
     // Models load only near the selection, so the row is walked to the character; a tap hits the
     // model's root.
     static void Browse(params string[] ids)

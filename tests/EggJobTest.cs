@@ -30,7 +30,7 @@ public class EggJobTest : JobTest
             "call Menu_MainScreen_Alternative_Eggs.OnClickSkipWithDiamond Egg0", "wait 1");
 
         Assert.Equal(30, MonetizationManager.Instance.GetEggs()[0].skipMinutesEarned);
-        Assert.Equal(0, CloudManager.Instance.LoadInt("game=diamonds", true));
+        Assert.Equal(0, SavedDiamonds());
         Assert.StartsWith("29:", UnityEngine.Object.FindObjectOfType<Menu_MainScreen_Alternative_Eggs>().eggs[0].timerLabel.text);
     }
 

@@ -47,6 +47,19 @@ public abstract class GameTest : IDisposable
         get { return UIManager.Instance.GetActiveMenu().menuID; }
     }
 
+    /// <summary>
+    /// True while an object with the component is active: a menu or popup that is shown.
+    /// </summary>
+    protected static bool Shown<T>() where T : Component
+    {
+        return UnityEngine.Object.FindObjectOfType<T>() != null;
+    }
+
+    protected static int SavedDiamonds()
+    {
+        return CloudManager.Instance.LoadInt("game=diamonds", true);
+    }
+
     public void Dispose()
     {
         Engine.Reset();

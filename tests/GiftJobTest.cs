@@ -36,8 +36,11 @@ public class GiftJobTest : JobTest
 
         Run("call Menu_MainScreen.DailyGift", "wait 1", "call Popup_DailyGift.OnClickCollect", "wait 2");
 
-        // Day 3 of the streak.
+        // Day 3 of the streak, and the next gift comes tomorrow.
         Assert.Equal(coins + 40, GameManager.Instance.GetCoins());
         Assert.Equal("MENU_MAINSCREEN", ActiveMenu);
+        Assert.False(MonetizationManager.Instance.IsDailyGiftAvailable());
+        DateTime next = CloudManager.Instance.LoadDateTime("monetization=nextDailyGift", DateTime.MinValue, true);
+        Assert.InRange((next - DateTime.UtcNow).TotalHours, 23.9, 24);
     }
 }

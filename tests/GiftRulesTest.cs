@@ -94,21 +94,6 @@ public class GiftRulesTest : JobTest
     }
 
     [Fact]
-    public void DailyGiftPaysTheStreakDayAndComesBackTomorrow()
-    {
-        Reopen("monetization=dailyRewardStartDate", DateTime.UtcNow.AddDays(-2), "monetization=nextDailyGift", DateTime.UtcNow,
-            "monetization=freeGiftsRecieved", 1);
-
-        UIManager.Instance.PopIn("POPUP_DAILYGIFT");
-        Run("wait 1", "call Popup_DailyGift.OnClickCollect", "wait 1");
-
-        Assert.Equal(Monetization.dailyGiftCoins[2], GameManager.Instance.GetCoins());
-        Assert.False(Monetization.IsDailyGiftAvailable());
-        DateTime next = CloudManager.Instance.LoadDateTime("monetization=nextDailyGift", DateTime.MinValue, true);
-        Assert.InRange((next - DateTime.UtcNow).TotalHours, 23.9, 24);
-    }
-
-    [Fact]
     public void DailyStreakStartsAgainAfterMoreThanTwoDaysAway()
     {
         Reopen("monetization=dailyRewardStartDate", DateTime.UtcNow.AddDays(-10),

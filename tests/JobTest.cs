@@ -21,7 +21,7 @@ public abstract class JobTest : GameTest
         float lastLane = float.NaN, lastX = float.NaN, sinceChange = float.NaN;
         for (int frame = 0; frame < 600; frame++)
         {
-            Platform next = NextPlatform();
+            Platform next = Host.NextPlatform();
             float lane = next.GetTarget().x, x = next.transform.position.x;
             sinceChange = lane != lastLane && !float.IsNaN(lastLane) ? 0f : sinceChange + Host.frameTime;
             LevelManager level = LevelManager.Instance;
@@ -57,19 +57,6 @@ public abstract class JobTest : GameTest
             x = Mathf.Lerp(x, lane, Time.fixedDeltaTime * 3f);
         }
         return x;
-    }
-
-    static Platform NextPlatform()
-    {
-        int row = GameplayManager.Instance.GetScore() + 1;
-        foreach (Platform platform in UnityEngine.Object.FindObjectsOfType<Platform>())
-        {
-            if (Mathf.RoundToInt(platform.GetTarget().y / 2f) == row)
-            {
-                return platform;
-            }
-        }
-        return null;
     }
 
     /// <summary>

@@ -23,11 +23,6 @@ public class MissionRulesTest : JobTest
         Run("wait 3");
     }
 
-    static bool CompletedShown()
-    {
-        return UnityEngine.Object.FindObjectOfType<Popup_MissionComplete>() != null;
-    }
-
     [Fact]
     public void FirstSessionHasNoMissionTheNextOneHas()
     {
@@ -69,12 +64,12 @@ public class MissionRulesTest : JobTest
     {
         ReopenWithMission("MISSION_JUMPPLATFORMS", MissionManager.MissionType.jumpTotalPlatforms, 11, 10);
         Fall();
-        Assert.False(CompletedShown());
+        Assert.False(Shown<Popup_MissionComplete>());
         Assert.True(MissionManager.Instance.HasActiveMission());
 
         ReopenWithMission("MISSION_JUMPPLATFORMS", MissionManager.MissionType.jumpTotalPlatforms, 10, 10);
         Fall();
-        Assert.True(CompletedShown());
+        Assert.True(Shown<Popup_MissionComplete>());
         // The next mission starts at the next midnight.
         Assert.False(MissionManager.Instance.HasActiveMission());
         DateTime nextStart = CloudManager.Instance.LoadDateTime("mission=missionStart", DateTime.MinValue, true);
@@ -89,7 +84,7 @@ public class MissionRulesTest : JobTest
         Fall();
 
         Assert.Equal(0, GameplayManager.Instance.GetScore());
-        Assert.False(CompletedShown());
+        Assert.False(Shown<Popup_MissionComplete>());
         Assert.True(MissionManager.Instance.HasActiveMission());
     }
 }

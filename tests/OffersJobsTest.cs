@@ -40,7 +40,7 @@ public class OffersJobsTest : JobTest
 
         Run("call Popup_SpecialOffer.OnClickPurchase", "wait 1");
 
-        Assert.Equal(0, CloudManager.Instance.LoadInt("game=diamonds", true));
+        Assert.Equal(0, SavedDiamonds());
         Assert.Equal(1, GameManager.Instance.CharactersLeftToUnlock());
     }
 

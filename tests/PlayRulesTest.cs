@@ -9,11 +9,6 @@ public class PlayRulesTest : JobTest
         get { return Object.FindObjectOfType<Menu_Continue>(); }
     }
 
-    static int SavedDiamonds()
-    {
-        return CloudManager.Instance.LoadInt("game=diamonds", true);
-    }
-
     // A later session, standing on row 25 after the free first cannon shot.
     void ReopenOnRow25(params object[] keysAndValues)
     {

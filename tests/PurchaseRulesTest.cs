@@ -4,16 +4,6 @@ using Xunit;
 
 public class PurchaseRulesTest : JobTest
 {
-    static int SavedDiamonds()
-    {
-        return CloudManager.Instance.LoadInt("game=diamonds", true);
-    }
-
-    static bool Shown<T>() where T : Component
-    {
-        return UnityEngine.Object.FindObjectOfType<T>() != null;
-    }
-
     static void BuyFirstDiamondPack()
     {
         UIManager.Instance.PopIn("POPUP_BUYDIAMONDS");

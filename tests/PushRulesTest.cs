@@ -3,17 +3,12 @@ using Xunit;
 
 public class PushRulesTest : JobTest
 {
-    static bool AskShown()
-    {
-        return UnityEngine.Object.FindObjectOfType<Popup_AskForPush>() != null;
-    }
-
     [Fact]
     public void AskForPushAnswerHoldsAcrossLaunches()
     {
         PushManager.Instance.AskForPush();
         Run("wait 1");
-        Assert.True(AskShown());
+        Assert.True(Shown<Popup_AskForPush>());
 
         // Closing puts the question off until the next version.
         Run("call Popup_AskForPush.OnClickClose", "wait 1");
@@ -21,7 +16,7 @@ public class PushRulesTest : JobTest
 
         PushManager.Instance.AskForPush();
         Run("wait 1");
-        Assert.False(AskShown());
+        Assert.False(Shown<Popup_AskForPush>());
     }
 
     [Fact]
@@ -45,12 +40,12 @@ public class PushRulesTest : JobTest
         Reopen();
         PushManager.Instance.AskForPush();
         Run("wait 1");
-        Assert.False(AskShown());
+        Assert.False(Shown<Popup_AskForPush>());
 
         Reopen("push=askAgainTimer", DateTime.UtcNow.AddMinutes(-1));
         PushManager.Instance.AskForPush();
         Run("wait 1");
-        Assert.True(AskShown());
+        Assert.True(Shown<Popup_AskForPush>());
     }
 
     [Fact]

@@ -3,11 +3,6 @@ using Xunit;
 
 public class UIRulesTest : GameTest
 {
-    static bool Shown<T>() where T : Component
-    {
-        return Object.FindObjectOfType<T>() != null;
-    }
-
     [Fact]
     public void PushInWhileAMenuIsUpSwapsOnlyAfterTheMoveOut()
     {
