@@ -214,6 +214,13 @@ public static class Prefabs
         {
             CoinTimed coin = prefab.AddComponent<CoinTimed>();
             coin.coinAnimator = Placeholders.Animator(prefab, "Idle", "Move Out");
+            // The Move Out clip ends by returning the coin to the pool.
+            AnimatorTransitions transitions = prefab.AddComponent<AnimatorTransitions>();
+            transitions.parameter = "Move Out";
+            transitions.onState = "Move Out";
+            transitions.offState = "Idle";
+            transitions.eventState = "Move Out";
+            transitions.eventFunction = "ScaledDown";
         }
         else
         {

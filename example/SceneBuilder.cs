@@ -323,6 +323,10 @@ public static class SceneBuilder
         GameObject entry = Placeholders.Child(grid, id, typeof(LayoutElement));
         entry.GetComponent<LayoutElement>().minHeight = 120f;
         Placeholders.Animator(entry, "In", "Out");
+        // The Out clip ends by turning the entry off.
+        AnimatorTransitions transitions = entry.AddComponent<AnimatorTransitions>();
+        transitions.eventState = "Out";
+        transitions.eventFunction = "DeactivateAlternative";
         T alternative = entry.AddComponent<T>();
         alternative.id = id;
         alternative.interactable = interactable;

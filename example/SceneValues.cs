@@ -90,6 +90,8 @@ public static class SceneValues
         // BUY_MYSTERY_BOX turns into COINS_LEFT_TO_COLLECT while the coins are short of an egg,
         // FREE_GIFT into COUNTDOWN_FREE_GIFT while waiting, TEST_CHARACTER into BUY_CHARACTER.
         // The occasional offers rank above the standing entries, so they show when they come up.
+        // Of one priority the last listed is tried first, so the login, which a refused sign-in
+        // never takes away, is listed first and the others come up in turn.
         monetization.endscreenEntries = new List<MonetizationManager.EndscreenEntry>
         {
             Entry("BUY_MYSTERY_BOX", 1, 2, false),
@@ -97,10 +99,10 @@ public static class SceneValues
             Entry("COUNTDOWN_FREE_GIFT", 1, 3, false),
             Entry("DAILY_MISSION", 1, 4, false),
             Entry("FREE_COINS", 1, 5, true),
+            Entry("LOGIN_WITH_FACEBOOK", 1, 6, true),
             Entry("RATE_GAME", 1, 6, true),
             Entry("FOLLOW_US", 1, 6, true),
             Entry("INVITE_FRIENDS", 1, 6, true),
-            Entry("LOGIN_WITH_FACEBOOK", 1, 6, true),
             Entry("STARTER_PACK", 1, 7, true),
             Entry("COIN_DOUBLER", 1, 7, true),
             Entry("TEST_CHARACTER", 2, 8, true),

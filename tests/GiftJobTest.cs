@@ -1,4 +1,6 @@
 using System;
+using System.Threading;
+using UnityEngine;
 using Xunit;
 
 public class GiftJobTest : JobTest
@@ -6,12 +8,18 @@ public class GiftJobTest : JobTest
     [Fact]
     public void TheFreeGiftPaysCoinsAVideoDoublesThemAndTheNextGiftWaitsLonger()
     {
-        // A gift was had before, so this one is a random reward that a video can double; today's
-        // daily gift, which would take the entry's place, is collected.
-        Reopen("monetization=freeGiftsRecieved", 1, "monetization=nextFreeGift", DateTime.UtcNow.AddMinutes(-1),
-            "monetization=nextDailyGift", DateTime.UtcNow.AddDays(1));
+        // A gift was had before, so this one is a random reward that a video can double. It falls
+        // due while the main screen shows its countdown: today's daily gift is collected and every
+        // character is owned, so no other entry takes the countdown's place.
+        Reopen("monetization=freeGiftsRecieved", 1, "monetization=nextFreeGift", DateTime.UtcNow.AddSeconds(4),
+            "monetization=nextDailyGift", DateTime.UtcNow.AddDays(1), "characters=FROGUnlocked", true,
+            "characters=OCTOPUSUnlocked", true, "characters=PENGUINUnlocked", true, "characters=ALIENUnlocked", true);
         ToMainScreen();
-        Assert.True(UnityEngine.GameObject.Find("FREE_GIFT").activeInHierarchy);
+        Assert.True(GameObject.Find("COUNTDOWN_FREE_GIFT").activeInHierarchy);
+        Thread.Sleep(MonetizationManager.Instance.GetTimeToNextGift());
+        Run("wait 2");
+        Assert.Null(GameObject.Find("COUNTDOWN_FREE_GIFT"));
+        Assert.True(GameObject.Find("FREE_GIFT").activeInHierarchy);
         int coins = GameManager.Instance.GetCoins();
 
         // The gift's animation event opens it.
@@ -31,7 +39,7 @@ public class GiftJobTest : JobTest
         Reopen("monetization=freeGiftsRecieved", 1, "monetization=nextDailyGift", now,
             "monetization=dailyRewardStartDate", now.AddDays(-2));
         ToMainScreen();
-        Assert.True(UnityEngine.GameObject.Find("DAILY_GIFT").activeInHierarchy);
+        Assert.True(GameObject.Find("DAILY_GIFT").activeInHierarchy);
         int coins = GameManager.Instance.GetCoins();
 
         Run("call Menu_MainScreen.DailyGift", "wait 1", "call Popup_DailyGift.OnClickCollect", "wait 2");

@@ -69,6 +69,20 @@ public abstract class JobTest : GameTest
     }
 
     /// <summary>
+    /// Plays three runs of the session to the main screen, where some entries come up only on
+    /// every third run.
+    /// </summary>
+    protected static void ToMainScreenOnThirdRun()
+    {
+        ToMainScreen();
+        for (int i = 0; i < 2; i++)
+        {
+            Run("call Menu_MainScreen.OnClickPlay", "wait 1");
+            ToMainScreen();
+        }
+    }
+
+    /// <summary>
     /// Saves key, value pairs as an earlier session left them and opens the game again, which
     /// counts as the next session.
     /// </summary>

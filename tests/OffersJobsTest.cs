@@ -1,4 +1,5 @@
 using System;
+using UnityEngine;
 using Xunit;
 
 public class OffersJobsTest : JobTest
@@ -6,13 +7,17 @@ public class OffersJobsTest : JobTest
     [Fact]
     public void FreeCoinsPayTheVideoRewardAndWaitForTheNextVideo()
     {
+        // The free gift waits and the first video is due, so the free coins are the entry offered.
+        Reopen("monetization=nextFreeGift", DateTime.UtcNow.AddMinutes(30), "monetization=nextVideoToWatch", DateTime.UtcNow);
         ToMainScreen();
+        Assert.True(GameObject.Find("FREE_COINS").activeInHierarchy);
         int coins = GameManager.Instance.GetCoins();
 
-        Run("call Menu_MainScreen.FreeCoins", "wait 1");
+        Run("call Menu_MainScreen.FreeCoins", "wait 2");
 
         Assert.Equal(coins + MonetizationManager.Instance.videoReward, GameManager.Instance.GetCoins());
         Assert.True(CloudManager.Instance.LoadDateTime("monetization=nextVideoToWatch", DateTime.MinValue) > DateTime.UtcNow);
+        Assert.Null(GameObject.Find("FREE_COINS"));
     }
 
     [Fact]
@@ -47,7 +52,11 @@ public class OffersJobsTest : JobTest
     [Fact]
     public void RatingTheGameShowsTheReviewPromptAndIsRemembered()
     {
-        ToMainScreen();
+        // Asked from the second session on, every third run, while the free gift waits; the coin
+        // doubler is owned, so neither it nor the starter pack is offered instead.
+        Reopen("monetization=nextFreeGift", DateTime.UtcNow.AddMinutes(30), "monetization=coinMultiplier", 2f);
+        ToMainScreenOnThirdRun();
+        Assert.True(GameObject.Find("RATE_GAME").activeInHierarchy);
 
         string printed = Printed("call Menu_MainScreen.RateGame");
 

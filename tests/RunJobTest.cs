@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -7,21 +8,28 @@ public class RunJobTest : JobTest
     [Fact]
     public void ARunScoresLandingsCollectsCoinsUsesThePowerupAndEndsWhenAJumpMisses()
     {
-        for (int i = 0; i < 10; i++)
+        // Every tenth row carries a powerup; the one of row 20 is to spawn timed coins.
+        LevelManager.Instance.powerupRanges[0].powerups = new List<string> { "Powerup_CoinSpawner" };
+        for (int i = 0; i < 20; i++)
         {
             Jump(true);
         }
-        Assert.Equal(10, GameplayManager.Instance.GetScore());
+        Assert.Equal(20, GameplayManager.Instance.GetScore());
+        Assert.True(GameManager.Instance.GetCoins() > 0);
+
+        // The timed coins on the rows after it run out and go back to the pool.
+        int coins = GameManager.Instance.GetCoins();
+        Run("wait 5");
+        Jump(true);
+        Assert.Equal(coins, GameManager.Instance.GetCoins());
 
         Jump(false);
         Run("wait 2");
 
         // The first run of the first session goes straight to the goal screen.
         Assert.Equal("MENU_GOALSCREEN", ActiveMenu);
-        Assert.Equal(10, GameManager.Instance.GetHighscore());
-        Assert.True(GameManager.Instance.GetCoins() > 0);
-        // The tenth row carries the powerup.
-        Assert.Equal(1, CloudManager.Instance.LoadInt("achievements=powerupsUsed", true));
+        Assert.Equal(21, GameManager.Instance.GetHighscore());
+        Assert.Equal(2, CloudManager.Instance.LoadInt("achievements=powerupsUsed", true));
     }
 
     [Fact]

@@ -33,11 +33,16 @@ public class ShareJobsTest : JobTest
     }
 
     [Fact]
-    public void InvitingFriendsByMailFromTheOptionsOpensTheMailAndCountsTheInvite()
+    public void InvitingFriendsByMailFromTheMainScreenOpensTheMailAndCountsTheInvite()
     {
-        // The options button shows from the second session on.
-        Reopen();
-        Run("call Menu_PlayScreen.OnClickOptions", "wait 1", "call Popup_Options.OnClickInviteFriends", "wait 1");
+        // Offered from the third session on, every third run, while the free gift waits. With the
+        // coin doubler and every character owned, no other offer takes its place.
+        Reopen("monetization=sessionCount", 2, "monetization=nextFreeGift", DateTime.UtcNow.AddMinutes(30),
+            "monetization=coinMultiplier", 2f, "characters=FROGUnlocked", true, "characters=OCTOPUSUnlocked", true,
+            "characters=PENGUINUnlocked", true, "characters=ALIENUnlocked", true);
+        ToMainScreenOnThirdRun();
+        Assert.True(GameObject.Find("INVITE_FRIENDS").activeInHierarchy);
+        Run("call Menu_MainScreen.InviteFriends", "wait 1");
 
         string printed = Printed("call Popup_InviteFriends.OnClickMail");
 
