@@ -119,14 +119,14 @@ public class Menu_FreeGift : Menu
 		{
 			doubledGift = true;
 
-			// Pays giftedCoins a second time, so the total for the gift becomes twice giftedCoins,
-			// which matches the label below.
+			// Pays giftedCoins a second time, multiplied as the first, so the total for the gift
+			// becomes twice the multiplied gift, which matches the label below.
 			GameManager.Instance.ChangeCoins(giftedCoins, true, Vector2.zero, 800);
 
             // Reuses the time text worked out in GiftOpened, so this must run after the gift has
             // opened.
             string timeLabel = Language.Get("MENU_FREEGIFT_NEXTGIFT").Replace("<TIME>", time);
-            string coinLabelText = Language.Get("MENU_FREEGIFT_YOUGOT").Replace("<AMOUNT>", (giftedCoins * 2).ToString());
+            string coinLabelText = Language.Get("MENU_FREEGIFT_YOUGOT").Replace("<AMOUNT>", (Mathf.RoundToInt(giftedCoins * MonetizationManager.Instance.coinMultiplier) * 2).ToString());
             coinLabel.text = "<size=+62><#FFD600FF>" + coinLabelText + "</size></color>\n" + timeLabel;
 
             if (doubleAnimator.isInitialized)

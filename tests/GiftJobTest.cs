@@ -8,12 +8,13 @@ public class GiftJobTest : JobTest
     [Fact]
     public void TheFreeGiftPaysCoinsAVideoDoublesThemAndTheNextGiftWaitsLonger()
     {
-        // A gift was had before, so this one is a random reward that a video can double. It falls
-        // due while the main screen shows its countdown: today's daily gift is collected and every
-        // character is owned, so no other entry takes the countdown's place.
+        // A gift was had before, so this one is a random reward that a video can double; the coin
+        // doubler is owned. It falls due while the main screen shows its countdown: today's daily
+        // gift is collected and every character is owned, so no other entry takes its place.
         Reopen("monetization=freeGiftsRecieved", 1, "monetization=nextFreeGift", DateTime.UtcNow.AddSeconds(4),
-            "monetization=nextDailyGift", DateTime.UtcNow.AddDays(1), "characters=FROGUnlocked", true,
-            "characters=OCTOPUSUnlocked", true, "characters=PENGUINUnlocked", true, "characters=ALIENUnlocked", true);
+            "monetization=nextDailyGift", DateTime.UtcNow.AddDays(1), "monetization=coinMultiplier", 2f,
+            "characters=FROGUnlocked", true, "characters=OCTOPUSUnlocked", true, "characters=PENGUINUnlocked", true,
+            "characters=ALIENUnlocked", true);
         ToMainScreen();
         Assert.True(GameObject.Find("COUNTDOWN_FREE_GIFT").activeInHierarchy);
         Thread.Sleep(MonetizationManager.Instance.GetTimeToNextGift());
@@ -25,10 +26,12 @@ public class GiftJobTest : JobTest
         // The gift's animation event opens it.
         Run("call Menu_MainScreen.FreeGift", "wait 2", "call Menu_FreeGift.OnClickOpen", "call Menu_FreeGift.GiftOpened", "wait 1");
         int gift = GameManager.Instance.GetCoins() - coins;
-        Assert.Contains(gift, MonetizationManager.Instance.freeGiftCoinRewards);
+        Assert.Contains(gift / 2, MonetizationManager.Instance.freeGiftCoinRewards);
 
         Run("call Menu_FreeGift.OnClickDouble", "wait 1");
         Assert.Equal(coins + 2 * gift, GameManager.Instance.GetCoins());
+        Assert.StartsWith("<size=+62><#FFD600FF>" + Language.Get("MENU_FREEGIFT_YOUGOT").Replace("<AMOUNT>", (2 * gift).ToString()),
+            UnityEngine.Object.FindObjectOfType<Menu_FreeGift>().coinLabel.text);
         Assert.InRange(MonetizationManager.Instance.GetTimeToNextGift().TotalMinutes, 59, 60);
     }
 

@@ -111,16 +111,18 @@ public class RunJobTest : JobTest
     public void TheDailyMissionShowsInTheRunAndPaysOnceDone()
     {
         System.DateTime now = System.DateTime.UtcNow;
-        Reopen("mission=missionId", "MISSION_JUMPPLATFORMS", "mission=missionType", (int)MissionManager.MissionType.jumpTotalPlatforms,
+        Reopen("mission=missionId", "MISSION_BEATRANDOMSCORE", "mission=missionType", (int)MissionManager.MissionType.beatRandomScore,
             "mission=missionTargetAmount", 1, "mission=missionStart", now.AddHours(-1), "mission=missionEnd", now.AddHours(1),
             "game=highscore", 5);
         Jump(true);
-        Assert.Equal(Language.Get("MISSION_JUMPPLATFORMS_SINGLE"), HUD.Instance.dailyMissionLabel.text);
+        // A score mission completes above its target, as its text says.
+        Assert.Equal("Beat a score of 1", HUD.Instance.dailyMissionLabel.text);
+        Jump(true);
 
-        int coins = GameManager.Instance.GetCoins();
         Jump(false);
+        int coins = GameManager.Instance.GetCoins();
         Run("wait 3");
-        Assert.NotNull(Object.FindObjectOfType<Popup_MissionComplete>());
+        Assert.Equal("You beat a score of 1", Object.FindObjectOfType<Popup_MissionComplete>().missionLabel.text);
         Assert.Equal(coins + 50, GameManager.Instance.GetCoins());
 
         string printed = Printed("call Popup_MissionComplete.OnClickShare", "wait 0.5");
