@@ -6,11 +6,12 @@ using System.Text;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using TMPro;
+using VoxelBusters.NativePlugins;
 
 /// <summary>
 /// Does the part of the engine's host that Unity would: shows the splash, lets it load the Startup
 /// scene, and runs the commands a player's input amounts to.
-/// Commands: wait S, tap, key escape, call Component.Method [arg], show, quit.
+/// Commands: wait S, tap, key escape, call Component.Method [arg], notification TYPE, show, quit.
 /// </summary>
 public static class Host
 {
@@ -104,13 +105,27 @@ public static class Host
                 Call(parts[0], parts.Length > 1 ? parts[1].Trim() : null);
             }
         }
+        else if (command == "notification")
+        {
+            if (rest == null)
+            {
+                Console.Out.WriteLine("notification needs a push type, e.g. notification freeGift");
+            }
+            else
+            {
+                // The OS opens the game from a notification of that push type, as when the user taps one.
+                CrossPlatformNotification notification = new CrossPlatformNotification();
+                notification.UserInfo = new Dictionary<string, string> { { "pushType", rest } };
+                NotificationService.LaunchWithLocalNotification(notification);
+            }
+        }
         else if (command == "show")
         {
             Console.Out.Write(Show());
         }
         else
         {
-            Console.Out.WriteLine("Unknown command: " + line + " (wait S, tap, key escape, call Component.Method [arg], show, quit)");
+            Console.Out.WriteLine("Unknown command: " + line + " (wait S, tap, key escape, call Component.Method [arg], notification TYPE, show, quit)");
         }
         return !Engine.quitRequested;
     }

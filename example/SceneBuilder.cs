@@ -59,6 +59,7 @@ public static class SceneBuilder
         CameraAim cameraAim = cameraObject.AddComponent<CameraAim>();
         cameraAim.cam = mainCamera;
         cameraAim.backgroundCam = Placeholders.Add<Camera>(cameraObject.transform, "Background Camera");
+        cameraAim.backgroundCam.gameObject.AddComponent<BloomOptimized>();
         cameraAim.aimTarget = playerObject.transform;
         cameraAim.triggerTransform = despawn.transform;
 

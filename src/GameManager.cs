@@ -93,6 +93,7 @@ public class GameManager : Manager {
 		}
 		set {
 			m_audioMuted = CloudManager.Instance.Save (value, "playerSettings=audioMuted");
+			DarkTonic.MasterAudio.MasterAudio.MixerMuted = m_audioMuted;
 		}
 	}
 	public bool musicMuted {
@@ -101,6 +102,7 @@ public class GameManager : Manager {
 		}
 		set {
 			m_musicMuted = CloudManager.Instance.Save (value, "playerSettings=musicMuted");
+			DarkTonic.MasterAudio.MasterAudio.PlaylistsMuted = m_musicMuted;
 		}
 	}
 	public bool conserveEnergy {
@@ -137,6 +139,8 @@ public class GameManager : Manager {
 	}
 
 	public override void Startup () {
+		audioMuted = m_audioMuted;
+		musicMuted = m_musicMuted;
 		disableBloom = m_disableBloom;
 		SetBackground (true);
 		UIManager.Instance.PushIn ("MENU_PLAYSCREEN");

@@ -1,6 +1,7 @@
 // Stand-in for the localization asset (Language, LanguageCode): texts come from
 // Resources/Languages/<CODE>.txt beside the build output, one "KEY=text" a line. The chosen language
-// is kept in memory; a key with no text gives the key itself.
+// is kept on the device (language.txt under Application.persistentDataPath) and read back on first use
+// after a launch (Engine.Reset ends one); a key with no text gives the key itself.
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
@@ -13,18 +14,13 @@ public enum LanguageCode
 
 public static class Language
 {
-    static LanguageCode currentLanguage = LanguageCode.EN;
+    static LanguageCode currentLanguage;
     static Dictionary<string, string> texts = null;
 
     public static string Get(string key)
     {
-        if (texts == null)
-        {
-            texts = Load(currentLanguage);
-        }
-
         string text;
-        if (key != null && texts.TryGetValue(key, out text))
+        if (key != null && Texts().TryGetValue(key, out text))
         {
             return text;
         }
@@ -33,6 +29,7 @@ public static class Language
 
     public static LanguageCode CurrentLanguage()
     {
+        Texts();
         return currentLanguage;
     }
 
@@ -52,6 +49,7 @@ public static class Language
 
         currentLanguage = code;
         texts = Load(code);
+        File.WriteAllText(LanguageFile(), code.ToString());
 
         foreach (Transform t in Object.FindObjectsOfType<Transform>())
         {
@@ -60,6 +58,29 @@ public static class Language
                 t.gameObject.BroadcastMessage("ChangedLanguage", code, SendMessageOptions.DontRequireReceiver);
             }
         }
+    }
+
+    // The launch forgets the texts; the next use reads the chosen language back.
+    internal static void Forget()
+    {
+        texts = null;
+    }
+
+    static Dictionary<string, string> Texts()
+    {
+        if (texts == null)
+        {
+            // English until a language is chosen.
+            string saved = File.Exists(LanguageFile()) ? File.ReadAllText(LanguageFile()) : "EN";
+            System.Enum.TryParse(saved, out currentLanguage);
+            texts = Load(currentLanguage);
+        }
+        return texts;
+    }
+
+    static string LanguageFile()
+    {
+        return Path.Combine(Application.persistentDataPath, "language.txt");
     }
 
     static Dictionary<string, string> Load(LanguageCode code)

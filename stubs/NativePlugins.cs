@@ -1,10 +1,12 @@
 // Stand-in for VoxelBusters Native Plugins and its NPBinding (OS services): local notifications are
-// kept in a list (registering a type enables it, as if the user allowed it), share views and alert
+// kept in a list (registering a type enables it, as if the user allowed it, and the OS keeps it in
+// notificationTypes.txt under Application.persistentDataPath), share views and alert
 // dialogs print what they would show and call back with the result a closed view gives, the rate
 // prompt prints. NPBinding lives on an object it creates on first use, so Engine.Reset clears it.
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 using VoxelBusters.NativePlugins;
 
@@ -80,8 +82,10 @@ namespace VoxelBusters.NativePlugins
 
         public static event ReceivedNotificationResponse DidLaunchWithLocalNotificationEvent;
 
-        NotificationType enabledTypes = NotificationType.None;
+        NotificationType enabledTypes = File.Exists(TypesFile) ? Enum.Parse<NotificationType>(File.ReadAllText(TypesFile)) : NotificationType.None;
         int lastId = 0;
+
+        static string TypesFile { get { return Path.Combine(Application.persistentDataPath, "notificationTypes.txt"); } }
 
         // What the device has scheduled (read by the host and tests).
         public List<CrossPlatformNotification> ScheduledNotifications { get; } = new List<CrossPlatformNotification>();
@@ -98,6 +102,7 @@ namespace VoxelBusters.NativePlugins
         public void RegisterNotificationTypes(NotificationType _notificationTypes)
         {
             enabledTypes |= _notificationTypes;
+            File.WriteAllText(TypesFile, enabledTypes.ToString());
         }
 
         public NotificationType EnabledNotificationTypes()

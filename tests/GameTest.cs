@@ -16,7 +16,6 @@ public abstract class GameTest : IDisposable
     {
         Engine.dataFolder = saveFolder;
         Prime31.IAP.testPurchasesPaid = false;
-        Language.SwitchLanguage("EN");
         Restart();
     }
 

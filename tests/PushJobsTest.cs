@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using VoxelBusters.NativePlugins;
 using Xunit;
 
 public class PushJobsTest : JobTest
@@ -19,14 +18,16 @@ public class PushJobsTest : JobTest
         List<string> scheduled = NPBinding.NotificationService.ScheduledNotifications.Select(n => n.AlertBody).ToList();
         Assert.Contains(Language.Get("PUSH_FREEGIFT"), scheduled);
         Assert.Contains(Language.Get("PUSH_COMEBACK"), scheduled);
+
+        // The OS keeps the permission, so the next launch schedules the reminders at its start.
+        Reopen();
+        Assert.Contains(Language.Get("PUSH_FREEGIFT"), NPBinding.NotificationService.ScheduledNotifications.Select(n => n.AlertBody));
     }
 
     [Fact]
     public void LaunchingFromAFreeGiftNotificationLeadsToTheFreeGiftAfterTheRun()
     {
-        CrossPlatformNotification notification = new CrossPlatformNotification();
-        notification.UserInfo = new Dictionary<string, string> { { "pushType", "freeGift" } };
-        NotificationService.LaunchWithLocalNotification(notification);
+        Run("notification freeGift");
 
         ToMainScreen();
 

@@ -64,7 +64,8 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Destroys every object at once and clears registrations, input, time and the quit flag.
+        /// Destroys every object at once and clears registrations, input, time, the quit flag and the
+        /// texts of the language, as a quit ends the launch.
         /// </summary>
         public static void Reset()
         {
@@ -79,6 +80,7 @@ namespace UnityEngine
             Physics2D.Clear();
             Input.Clear();
             Time.Clear();
+            Language.Forget();
             quitRequested = false;
         }
 
