@@ -85,7 +85,6 @@ public class GameManager : Manager {
 	private bool m_musicMuted;
 	private bool m_conserveEnergy;
 	private bool m_disableBloom;
-	private bool m_disableRecording;
 
 	public bool audioMuted {
 		get {
@@ -124,14 +123,7 @@ public class GameManager : Manager {
 				bloom.bloomDisabled = m_disableBloom;
 		}
 	}
-	public bool disableRecording {
-		get {
-			return m_disableRecording;
-		}
-		set {
-			m_disableRecording = CloudManager.Instance.Save (value, "playerSettings=disableRecording");
-		}
-	}
+	public bool disableRecording;
 
 	public override void Initialize () {
 		Instance = this;
@@ -432,7 +424,6 @@ public class GameManager : Manager {
 		m_musicMuted = CloudManager.Instance.LoadBool ("playerSettings=musicMuted", false);
 		m_conserveEnergy = CloudManager.Instance.LoadBool ("playerSettings=conserveEnergy", false);
 		m_disableBloom = CloudManager.Instance.LoadBool ("playerSettings=disableBloom", false);
-		m_disableRecording = CloudManager.Instance.LoadBool ("playerSettings=disableRecording", false);
 
 		// Unlocks stored earlier add to the ones set in the scene.
 		for (int i = 0; i < characters.Count; i++) {

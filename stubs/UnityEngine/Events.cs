@@ -1,19 +1,10 @@
-// Stand-in for Unity's Events: UnityEvent keeps the listeners added in code; Invoke calls them.
-using System.Collections.Generic;
-
+// Stand-in for Unity's Events: UnityEvent takes the listeners added in code; no input invokes them.
 namespace UnityEngine.Events
 {
     public delegate void UnityAction();
 
     public class UnityEvent
     {
-        readonly List<UnityAction> listeners = new List<UnityAction>();
-
-        public void AddListener(UnityAction call) { listeners.Add(call); }
-
-        public void Invoke()
-        {
-            foreach (UnityAction call in listeners.ToArray()) call();
-        }
+        public void AddListener(UnityAction call) { }
     }
 }

@@ -5,10 +5,8 @@ namespace UnityEngine
 {
     public static class Input
     {
-        static bool mouseHeld, mouseDown, mouseUp;
+        static bool mouseHeld, mouseDown;
         static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
-
-        public static Vector3 mousePosition { get; set; }
 
         public static void PressMouse()
         {
@@ -18,20 +16,17 @@ namespace UnityEngine
 
         public static void ReleaseMouse()
         {
-            if (mouseHeld) mouseUp = true;
             mouseHeld = false;
         }
 
         public static void PressKey(KeyCode key) { keysDown.Add(key); }
 
         public static bool GetMouseButtonDown(int button) { return button == 0 && mouseDown; }
-        public static bool GetMouseButton(int button) { return button == 0 && mouseHeld; }
-        public static bool GetMouseButtonUp(int button) { return button == 0 && mouseUp; }
         public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
 
         internal static void EndFrame()
         {
-            mouseDown = mouseUp = false;
+            mouseDown = false;
             keysDown.Clear();
         }
 
@@ -39,7 +34,6 @@ namespace UnityEngine
         {
             EndFrame();
             mouseHeld = false;
-            mousePosition = Vector3.zero;
         }
     }
 

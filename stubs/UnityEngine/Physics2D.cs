@@ -71,8 +71,6 @@ namespace UnityEngine
 
         public Collider2D collider { get; }
         public Vector2 relativeVelocity { get; }
-        public Rigidbody2D rigidbody { get { return collider.attachedRigidbody; } }
-        public GameObject gameObject { get { return collider.gameObject; } }
         public Transform transform { get { return collider.transform; } }
     }
 
