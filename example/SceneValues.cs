@@ -85,7 +85,6 @@ public static class SceneValues
         monetization.dailyGiftCoins = new List<int> { 20, 30, 40, 50, 75, 100, 150 };
         monetization.freeGiftCoinRewards = new List<int> { 20, 30, 40, 50 };
         monetization.dailyRewardCharacters = new List<MonetizationManager.DailyRewardCharacter>();
-        monetization.canResurrectWithCoins = false;
 
         // BUY_MYSTERY_BOX turns into COINS_LEFT_TO_COLLECT while the coins are short of an egg,
         // FREE_GIFT into COUNTDOWN_FREE_GIFT while waiting, TEST_CHARACTER into BUY_CHARACTER.

@@ -63,7 +63,7 @@ public class CloudManager : Manager {
 		return Path.Combine (Application.persistentDataPath, fileName);
 	}
 	public void SaveToDisk () {
-		// One "key<TAB>type<TAB>value" line per value; strings are written JSON-escaped.
+		// One "key<TAB>type<TAB>value" line per value.
 		List<string> lines = new List<string> ();
 		foreach (KeyValuePair<string, object> pair in values) {
 			string type, text;
@@ -81,7 +81,7 @@ public class CloudManager : Manager {
 				text = ((DateTime)pair.Value).ToString ("o", CultureInfo.InvariantCulture);
 			} else {
 				type = "string";
-				text = System.Text.Json.JsonSerializer.Serialize (pair.Value as string);
+				text = pair.Value as string;
 			}
 			lines.Add (pair.Key + "\t" + type + "\t" + text);
 		}
@@ -94,8 +94,6 @@ public class CloudManager : Manager {
 			return;
 		foreach (string line in File.ReadAllLines (GetPath ())) {
 			string[] parts = line.Split ('\t', 3);
-			if (parts.Length < 3)
-				continue;
 			if (parts [1] == "int")
 				values [parts [0]] = int.Parse (parts [2], CultureInfo.InvariantCulture);
 			else if (parts [1] == "float")
@@ -105,7 +103,7 @@ public class CloudManager : Manager {
 			else if (parts [1] == "date")
 				values [parts [0]] = DateTime.Parse (parts [2], CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);
 			else
-				values [parts [0]] = System.Text.Json.JsonSerializer.Deserialize<string> (parts [2]);
+				values [parts [0]] = parts [2];
 		}
 	}
 
