@@ -34,6 +34,23 @@ public class CharactersRulesTest : JobTest
     }
 
     [Fact]
+    public void UsingACharacterOfAnotherBackgroundSwapsThePlatformsOnceTheFadeLoadsIt()
+    {
+        GameManager.Instance.UnlockCharacter("OCTOPUS");
+        Browse("FROG", "OCTOPUS");
+
+        Run("call Menu_Characters.OnClickUse", "wait 1");
+        Assert.Equal(GameManager.Background.Forest, GameManager.Instance.GetCurrentBackground());
+
+        // The fade's animation event loads the background.
+        Run("call BackgroundSwitch.Load", "wait 1");
+        Assert.Equal(GameManager.Background.Ocean, GameManager.Instance.GetCurrentBackground());
+        Assert.All(Object.FindObjectsOfType<Platform>(), platform => Assert.Equal("Platform_Ocean(Clone)", platform.name));
+        Jump(true);
+        Assert.Equal(1, GameplayManager.Instance.GetScore());
+    }
+
+    [Fact]
     public void PurchaseWithTooFewDiamondsOpensTheShopAndUnlocksNothing()
     {
         GameManager.Instance.ChangeDiamonds(MonetizationManager.Instance.characterCost - 1);

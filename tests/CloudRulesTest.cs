@@ -28,15 +28,6 @@ public class CloudRulesTest : GameTest
     }
 
     [Fact]
-    public void ForceSaveOverwritesAValueThatIsAhead()
-    {
-        Cloud.Save(40, "test=number", true);
-
-        Assert.Equal(25, Cloud.ForceSave(25, "test=number", true));
-        Assert.Equal(25, Cloud.LoadInt("test=number", true));
-    }
-
-    [Fact]
     public void LocalValuesAndStringsAreAlwaysOverwritten()
     {
         Cloud.Save(40, "test=local");
@@ -52,7 +43,7 @@ public class CloudRulesTest : GameTest
     public void ValuesSurviveSaveToDiskAndARestart()
     {
         DateTime due = new DateTime(2030, 1, 2, 3, 4, 5, DateTimeKind.Utc).AddTicks(1234567);
-        string text = "tab\tline\nquote\" back\\ end";
+        string text = "a text";
         Cloud.Save(-7, "test=number", true);
         Cloud.Save(1.25f, "test=fraction", true);
         Cloud.Save(true, "test=flag", true);

@@ -86,4 +86,19 @@ public class EggRulesTest : JobTest
         Run("call Popup_BuyDiamonds.OnClickClose", "wait 1");
         Assert.NotNull(UnityEngine.Object.FindObjectOfType<Popup_BuyEgg>());
     }
+
+    [Fact]
+    public void GoldenEggCostsDiamondsAndOpensTheDiamondShopWhenShort()
+    {
+        SaveEgg(0, "empty", 120);
+        ReopenOnMainScreen("game=diamonds", MonetizationManager.Instance.goldenEggCost);
+
+        Run("call Menu_MainScreen_Alternative_Eggs.OnClickBuyEgg Egg0", "wait 1", "call Popup_BuyEgg.OnClickGolden", "wait 2");
+        Assert.Equal(MonetizationManager.EggType.golden, MonetizationManager.Instance.GetEggs()[0].eggType);
+        Assert.Equal(0, SavedDiamonds());
+
+        Run("call Menu_MainScreen_Alternative_Eggs.OnClickBuyEgg Egg1", "wait 1", "call Popup_BuyEgg.OnClickGolden", "wait 1");
+        Assert.Equal(MonetizationManager.EggType.empty, MonetizationManager.Instance.GetEggs()[1].eggType);
+        Assert.Equal("POPUP_BUYDIAMONDS", UnityEngine.Object.FindObjectOfType<Popup_BuyDiamonds>().popupID);
+    }
 }

@@ -8,9 +8,8 @@ public class GiftJobTest : JobTest
     [Fact]
     public void TheFreeGiftPaysCoinsAVideoDoublesThemAndTheNextGiftWaitsLonger()
     {
-        // A gift was had before, so this one is a random reward that a video can double; the coin
-        // doubler is owned. It falls due while the main screen shows its countdown: today's daily
-        // gift is collected and every character is owned, so no other entry takes its place.
+        // A random gift, as one was had before, due while the main screen shows its countdown; with
+        // the daily gift collected and every character and the coin doubler owned, nothing else shows.
         Reopen("monetization=freeGiftsRecieved", 1, "monetization=nextFreeGift", DateTime.UtcNow.AddSeconds(4),
             "monetization=nextDailyGift", DateTime.UtcNow.AddDays(1), "monetization=coinMultiplier", 2f,
             "characters=FROGUnlocked", true, "characters=OCTOPUSUnlocked", true, "characters=PENGUINUnlocked", true,

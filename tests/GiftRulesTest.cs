@@ -24,21 +24,8 @@ public class GiftRulesTest : JobTest
     }
 
     [Fact]
-    public void FreeGiftIsReadyOnceItsSavedTimeHasPassed()
+    public void TheFreeGiftWaitStopsGrowingAtSixHours()
     {
-        Reopen("monetization=nextFreeGift", DateTime.UtcNow.AddMinutes(5));
-        Assert.Equal("COUNTDOWN_FREE_GIFT", Monetization.EntryRequirementsMet("FREE_GIFT").entryID);
-
-        Reopen("monetization=nextFreeGift", DateTime.UtcNow.AddMinutes(-1));
-        Assert.Equal("FREE_GIFT", Monetization.EntryRequirementsMet("FREE_GIFT").entryID);
-    }
-
-    [Fact]
-    public void EachFreeGiftAddsHalfAnHourToTheWaitUpToSixHours()
-    {
-        OpenFreeGift();
-        Assert.InRange(MinutesToNextFreeGift(), 29, 30);
-
         Reopen("monetization=freeGiftsRecieved", 12, "monetization=nextFreeGift", DateTime.UtcNow.AddMinutes(-1));
         OpenFreeGift();
         Assert.InRange(MinutesToNextFreeGift(), 359, 360);

@@ -52,8 +52,8 @@ public class OffersJobsTest : JobTest
     [Fact]
     public void RatingTheGameShowsTheReviewPromptAndIsRemembered()
     {
-        // Asked from the second session on, every third run, while the free gift waits; the coin
-        // doubler is owned, so neither it nor the starter pack is offered instead.
+        // Asked from the second session on, every third run; the free gift waits and the coin
+        // doubler is owned, so neither it nor the starter pack comes instead.
         Reopen("monetization=nextFreeGift", DateTime.UtcNow.AddMinutes(30), "monetization=coinMultiplier", 2f);
         ToMainScreenOnThirdRun();
         Assert.True(GameObject.Find("RATE_GAME").activeInHierarchy);

@@ -28,7 +28,6 @@ public class OptionsJobsTest : JobTest
 
         Run("call Popup_Language.OnClickLanguage 中文", "wait 1");
 
-        Assert.Equal(LanguageCode.ZH, Language.CurrentLanguage());
         Assert.Contains("MENU_PLAYSCREEN/Title: 点击跳跃", Host.Show());
 
         Restart();

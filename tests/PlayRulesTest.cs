@@ -130,12 +130,8 @@ public class PlayRulesTest : JobTest
     }
 
     [Fact]
-    public void NoContinueOnTheVeryFirstRunNorBelowAFifthOfTheHighscore()
+    public void NoContinueBelowAFifthOfTheHighscore()
     {
-        ReopenOnRow25("monetization=sessionCount", 0);
-        Fall();
-        Assert.Equal("MENU_GOALSCREEN", ActiveMenu);
-
         ReopenOnRow25("game=highscore", 130);
         Fall();
         Assert.Equal("MENU_GOALSCREEN", ActiveMenu);

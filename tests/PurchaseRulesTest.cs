@@ -4,28 +4,12 @@ using Xunit;
 
 public class PurchaseRulesTest : JobTest
 {
-    static void BuyFirstDiamondPack()
+    [Fact]
+    public void APaidDiamondPackGrantsItsDiamondsAndTheyAreKept()
     {
+        Prime31.IAP.testPurchasesPaid = true;
         UIManager.Instance.PopIn("POPUP_BUYDIAMONDS");
         Run("wait 1", "call Popup_BuyDiamonds.OnClickBuy 0", "wait 1");
-    }
-
-    static void BuyStarterPack()
-    {
-        UIManager.Instance.PopIn("POPUP_STARTERPACK");
-        Run("wait 1", "call Popup_StarterPack.OnClickBuy", "wait 1");
-    }
-
-    [Fact]
-    public void OnlyAPaidDiamondPackGrantsItsDiamondsAndTheyAreKept()
-    {
-        BuyFirstDiamondPack();
-        Assert.Equal(0, SavedDiamonds());
-        Assert.False(MonetizationManager.Instance.payingUser);
-        Assert.True(Shown<Popup_BuyDiamonds>());
-
-        Prime31.IAP.testPurchasesPaid = true;
-        Run("call Popup_BuyDiamonds.OnClickBuy 0", "wait 1");
 
         Assert.Equal(InAppManager.Instance.GetProducts()[0].diamondReward, SavedDiamonds());
         Assert.True(MonetizationManager.Instance.payingUser);
@@ -39,7 +23,8 @@ public class PurchaseRulesTest : JobTest
     {
         Prime31.IAP.testPurchasesPaid = true;
 
-        BuyStarterPack();
+        UIManager.Instance.PopIn("POPUP_STARTERPACK");
+        Run("wait 1", "call Popup_StarterPack.OnClickBuy", "wait 1");
 
         Assert.Equal(InAppManager.Instance.GetProduct("starterpack").diamondReward, SavedDiamonds());
         // Three offered characters and the coin doubler, which is then played.

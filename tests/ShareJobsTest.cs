@@ -35,8 +35,8 @@ public class ShareJobsTest : JobTest
     [Fact]
     public void InvitingFriendsByMailFromTheMainScreenOpensTheMailAndCountsTheInvite()
     {
-        // Offered from the third session on, every third run, while the free gift waits. With the
-        // coin doubler and every character owned, no other offer takes its place.
+        // Offered from the third session on, every third run; the free gift waits and no other offer
+        // comes with every character and the coin doubler owned.
         Reopen("monetization=sessionCount", 2, "monetization=nextFreeGift", DateTime.UtcNow.AddMinutes(30),
             "monetization=coinMultiplier", 2f, "characters=FROGUnlocked", true, "characters=OCTOPUSUnlocked", true,
             "characters=PENGUINUnlocked", true, "characters=ALIENUnlocked", true);

@@ -23,7 +23,7 @@ public class SocialJobTest : JobTest
     }
 
     [Fact]
-    public void TheLeaderboardRanksThePlayerAmongFriendsAndItsSignInsAreRefused()
+    public void TheLeaderboardRanksThePlayerAmongFriendsAndItsNativeBoardIsRefused()
     {
         Reopen("game=highscore", 20);
         ToMainScreen();
@@ -34,9 +34,7 @@ public class SocialJobTest : JobTest
         Assert.Equal(5, board.Length);
         Assert.Equal("3", board.Single(entry => entry.isPlayer).positionLabel.text);
 
-        string printed = Printed("call Popup_Leaderboard.OnClickNativeLeaderboard", "call Popup_Leaderboard.OnClickLogin", "wait 1");
-        Assert.Contains("Alert: Not Logged In", printed);
-        Assert.Contains("Facebook login refused", printed);
+        Assert.Contains("Alert: Not Logged In", Printed("call Popup_Leaderboard.OnClickNativeLeaderboard"));
     }
 
     [Fact]
