@@ -325,7 +325,7 @@ public class MonetizationManager : Manager {
 		} else {
 			// Special offer appears at most once per session, on every specialOfferSessionCount-th
 			// session, only when no other popup showed and at least 3 characters are locked.
-			if (sessionCount % specialOfferSessionCount == 0 && !hasOfferedSpecialThisSession && !showedPopup && GameManager.Instance.GetCharacterCount (false) - GameManager.Instance.GetCharactersUnlockedCount () >= 3) {
+			if (sessionCount % specialOfferSessionCount == 0 && !hasOfferedSpecialThisSession && !showedPopup && GameManager.Instance.CharactersLeftToUnlock (false) >= 3) {
 				UIManager.Instance.PopIn ("POPUP_SPECIALOFFER", true);
 				hasOfferedSpecialThisSession = true;
 			}

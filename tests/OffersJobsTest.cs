@@ -40,13 +40,14 @@ public class OffersJobsTest : JobTest
     [Fact]
     public void TheSpecialOfferOfTheThirdSessionSellsThreeCharactersForDiamonds()
     {
-        Reopen("monetization=sessionCount", 2, "game=diamonds", 10);
+        // Three of the regular characters are left; the coin doubler is owned.
+        Reopen("monetization=sessionCount", 2, "game=diamonds", 10, "characters=FROGUnlocked", true, "characters=KINGUnlocked", true);
         ToMainScreen();
 
         Run("call Popup_SpecialOffer.OnClickPurchase", "wait 1");
 
         Assert.Equal(0, SavedDiamonds());
-        Assert.Equal(1, GameManager.Instance.CharactersLeftToUnlock());
+        Assert.Equal(0, GameManager.Instance.CharactersLeftToUnlock());
     }
 
     [Fact]
