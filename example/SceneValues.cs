@@ -13,7 +13,8 @@ public static class SceneValues
 
     /// <summary>
     /// RANDOM first, the starting character, four regular ones to hatch, a secret one earned by
-    /// jumping 15 platforms in the forest and the coin doubler. Assets are named as the ids.
+    /// jumping 15 platforms in the forest and the coin doubler (also special, so its help button
+    /// opens the coin doubler popup). Assets are named as the ids.
     /// </summary>
     public static List<GameManager.Character> Characters()
     {
@@ -34,6 +35,7 @@ public static class SceneValues
 
         GameManager.Character king = Character("KING", "King", false, GameManager.Background.Forest, new Color(1f, 0.75f, 0f, 1f));
         king.isCoinMultiplierCharacter = true;
+        king.isSpecialCharacter = true;
         characters.Add(king);
         return characters;
     }

@@ -181,9 +181,9 @@ public class GameManager : Manager {
 	void CheckSpecialCharacters (int score) {
 		Character played = GetSelectedCharacter ();
 		for (int i = 0; i < characters.Count; i++) {
-			if (!characters [i].isSpecialCharacter || characters [i].isUnlocked)
+			if (!characters [i].isSpecialCharacter || characters [i].isUnlocked || characters [i].isCoinMultiplierCharacter)
 				continue;
-			// Daily reward characters come with the daily gift.
+			// Daily reward characters come with the daily gift, coin multiplier characters with a purchase.
 			SpecialCharacterRequirement requirement = characters [i].specialCharacterRequirements;
 			bool met = false;
 			if (requirement.requirementType == SpecialRequirement.CollectCoinsAcc)

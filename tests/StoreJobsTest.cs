@@ -17,10 +17,14 @@ public class StoreJobsTest : JobTest
     }
 
     [Fact]
-    public void TheCoinDoublerGrantsNothingWhileBillingAnswersUnpaid()
+    public void TheCoinDoublerFromTheCharacterMenuGrantsNothingWhileBillingAnswersUnpaid()
     {
+        // A run's end does not give the coin doubler away, though it counts as special.
         ToMainScreen();
-        Run("call Menu_MainScreen.CoinDoubler", "wait 1");
+        Run("call Menu_MainScreen.OnClickCharacters", "wait 2", "call Menu_Characters.OnClickCharacter GHOST/..", "wait 0.5",
+            "call Menu_Characters.OnClickCharacter KING/..", "wait 1");
+        Assert.True(UnityEngine.Object.FindObjectOfType<Menu_Characters>().helpButton.GetBool("Active"));
+        Run("call Menu_Characters.OnClickHelp", "wait 1");
 
         string printed = Printed("call Popup_CoinDoubler.OnClickBuy", "wait 1");
 
