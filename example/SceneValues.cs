@@ -13,8 +13,9 @@ public static class SceneValues
 
     /// <summary>
     /// RANDOM first, the starting character, four regular ones to hatch, a secret one earned by
-    /// jumping 15 platforms in the forest and the coin doubler (also special, so its help button
-    /// opens the coin doubler popup). Assets are named as the ids.
+    /// jumping 15 platforms in the forest, the coin doubler (also special, so its help button opens
+    /// the coin doubler popup) and one secret character of each other kind: 200 coins collected,
+    /// a score of 50 with Chick and the daily gift of day 7. Assets are named as the ids.
     /// </summary>
     public static List<GameManager.Character> Characters()
     {
@@ -37,6 +38,24 @@ public static class SceneValues
         king.isCoinMultiplierCharacter = true;
         king.isSpecialCharacter = true;
         characters.Add(king);
+
+        GameManager.Character pirate = Character("PIRATE", "Pirate", false, GameManager.Background.Ocean, new Color(0.6f, 0.3f, 0.2f, 1f));
+        pirate.isSpecialCharacter = true;
+        pirate.specialCharacterRequirements.requirementType = GameManager.SpecialRequirement.CollectCoinsAcc;
+        pirate.specialCharacterRequirements.requirementAmount = 200;
+        characters.Add(pirate);
+
+        GameManager.Character ninja = Character("NINJA", "Ninja", false, GameManager.Background.Snow, new Color(0.2f, 0.2f, 0.25f, 1f));
+        ninja.isSpecialCharacter = true;
+        ninja.specialCharacterRequirements.requirementType = GameManager.SpecialRequirement.Highscore;
+        ninja.specialCharacterRequirements.requirementId = "CHICK";
+        ninja.specialCharacterRequirements.requirementAmount = 50;
+        characters.Add(ninja);
+
+        GameManager.Character unicorn = Character("UNICORN", "Unicorn", false, GameManager.Background.Space, new Color(1f, 0.8f, 1f, 1f));
+        unicorn.isSpecialCharacter = true;
+        unicorn.specialCharacterRequirements.requirementType = GameManager.SpecialRequirement.DailyReward;
+        characters.Add(unicorn);
         return characters;
     }
 
@@ -86,7 +105,10 @@ public static class SceneValues
     {
         monetization.dailyGiftCoins = new List<int> { 20, 30, 40, 50, 75, 100, 150 };
         monetization.freeGiftCoinRewards = new List<int> { 20, 30, 40, 50 };
-        monetization.dailyRewardCharacters = new List<MonetizationManager.DailyRewardCharacter>();
+        MonetizationManager.DailyRewardCharacter unicorn = new MonetizationManager.DailyRewardCharacter();
+        unicorn.characterId = "UNICORN";
+        unicorn.day = 7;
+        monetization.dailyRewardCharacters = new List<MonetizationManager.DailyRewardCharacter> { unicorn };
 
         // BUY_MYSTERY_BOX turns into COINS_LEFT_TO_COLLECT while the coins are short of an egg,
         // FREE_GIFT into COUNTDOWN_FREE_GIFT while waiting, TEST_CHARACTER into BUY_CHARACTER.

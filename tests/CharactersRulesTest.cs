@@ -62,4 +62,20 @@ public class CharactersRulesTest : JobTest
         Assert.Equal(MonetizationManager.Instance.characterCost - 1, SavedDiamonds());
         Assert.NotNull(Object.FindObjectOfType<Popup_BuyDiamonds>());
     }
+
+    [Fact]
+    public void ARunsEndUnlocksEachSecretCharacterWhoseGoalIsMetWithItsOwnText()
+    {
+        // 200 coins collected before and a cannon run to 50 with Chick; the ghost is owned.
+        Reopen("background=OceancoinsCollected", 200, "monetization=cannonRange", 50, "characters=GHOSTUnlocked", true);
+        Run("call Menu_PlayScreen.OnClickSkipTo", "wait 1", "call Popup_UseCannon.OnClickTutorial", "wait 8");
+        Jump(false);
+        Run("wait 2", "call Menu_Continue.OnClickClose", "wait 8");
+
+        Assert.Equal(Language.Get("POPUP_SPECIALCHARACTERHELP_COINSTOTALGOAL_EARNED").Replace("<AMOUNT>", "200<nobr> </nobr><sprite name=coin>"),
+            Object.FindObjectOfType<Popup_SpecialCharacterUnlocked>().unlockLabel.text);
+        Run("call Popup_SpecialCharacterUnlocked.OnClickClose", "wait 2");
+        Assert.Equal(Language.Get("POPUP_SPECIALCHARACTERHELP_HIGHSCOREGOAL_EARNED").Replace("<CHARACTER>", Language.Get("CHICK"))
+            .Replace("<AMOUNT>", "50"), Object.FindObjectOfType<Popup_SpecialCharacterUnlocked>().unlockLabel.text);
+    }
 }
