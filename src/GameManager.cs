@@ -193,11 +193,8 @@ public class GameManager : Manager {
 			else if (requirement.requirementType == SpecialRequirement.Highscore)
 				met = score >= requirement.requirementAmount && (string.IsNullOrEmpty (requirement.requirementId) || string.Equals (played.id, requirement.requirementId, StringComparison.OrdinalIgnoreCase));
 
-			if (met) {
-				UnlockCharacter (characters [i].id, false);
-				specialCharacterUnlocks.Enqueue (characters [i].id);
-				UIManager.Instance.PopIn ("POPUP_SPECIALCHARACTERUNLOCKED", true);
-			}
+			if (met)
+				UnlockSpecialCharacter (characters [i].id);
 		}
 	}
 
@@ -299,6 +296,14 @@ public class GameManager : Manager {
 			MonetizationManager.Instance.coinMultiplier = 2;
 		GameServiceManager.Instance.IncreaseProgress (GameServiceManager.AchievementType.UnlockCharacters, 1);
 		Messenger.Broadcast<GameEvent> ("Game Event", GameEvent.UnlockedCharacter);
+	}
+	/// <summary>
+	/// A secret character earned by its requirement or the daily gift, with its unlocked popup.
+	/// </summary>
+	public void UnlockSpecialCharacter (string id) {
+		UnlockCharacter (id, false);
+		specialCharacterUnlocks.Enqueue (id);
+		UIManager.Instance.PopIn ("POPUP_SPECIALCHARACTERUNLOCKED", true);
 	}
 	public void UnlockSpecialCharacterTip (Character character) {
 		character.ownsUnlockTip = CloudManager.Instance.Save (true, "characters=" + character.id + "Tip", true);

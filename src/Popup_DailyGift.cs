@@ -61,7 +61,7 @@ public class Popup_DailyGift : Popup
     {
         if (giftedCharacter != null)
         {
-            GameManager.Instance.UnlockCharacter(giftedCharacter.id);
+            GameManager.Instance.UnlockSpecialCharacter(giftedCharacter.id);
         }
         else
         {

@@ -35,7 +35,7 @@ public class GiftJobTest : JobTest
     }
 
     [Fact]
-    public void TheDailyGiftPaysTheCoinsOfTheStreakDay()
+    public void TheDailyGiftPaysTheCoinsOfTheStreakDayAndTheSecretCharacterOfItsDay()
     {
         DateTime now = DateTime.UtcNow;
         Reopen("monetization=freeGiftsRecieved", 1, "monetization=nextDailyGift", now,
@@ -52,5 +52,14 @@ public class GiftJobTest : JobTest
         Assert.False(MonetizationManager.Instance.IsDailyGiftAvailable());
         DateTime next = CloudManager.Instance.LoadDateTime("monetization=nextDailyGift", DateTime.MinValue, true);
         Assert.InRange((next - DateTime.UtcNow).TotalHours, 23.9, 24);
+
+        // Day 7 gives the unicorn, and its unlocked popup tells why; the fourth session has no special offer.
+        Reopen("monetization=nextDailyGift", now, "monetization=dailyRewardStartDate", now.AddDays(-6), "monetization=sessionCount", 3);
+        ToMainScreen();
+        Run("call Menu_MainScreen.DailyGift", "wait 1", "call Popup_DailyGift.OnClickCollect", "wait 2");
+
+        Assert.True(GameManager.Instance.GetCharacter("UNICORN").isUnlocked);
+        Assert.Equal(Language.Get("POPUP_SPECIALCHARACTERHELP_DAILYGOAL_EARNED").Replace("<DAYS>", "7"),
+            UnityEngine.Object.FindObjectOfType<Popup_SpecialCharacterUnlocked>().unlockLabel.text);
     }
 }
