@@ -335,9 +335,7 @@ public class Character : MonoBehaviour
             iris3pos = Vector3.ClampMagnitude(iris3pos, 
                 0.14f * additionalEyes[i].eye.localScale.z);
 
-            // Clamps from the right eye's y, not from iris3pos, so extra eyes take their vertical
-            // position from the right eye.
-            iris3pos.y = Mathf.Clamp(iris2pos.y, additionalEyes[i].irisLowerClamp, 1);
+            iris3pos.y = Mathf.Clamp(iris3pos.y, additionalEyes[i].irisLowerClamp, 1);
 
             additionalEyes[i].iris.localPosition = iris3pos;
         }
@@ -388,11 +386,11 @@ public class Character : MonoBehaviour
             for (int i = 0; i < eyeLids.Count; i++)
             {
                 eyeLids[i].SetTrigger("Blink");
-                // Sits inside the eyelid loop, so the blink sound plays once for each eyelid.
-                if (baseSpriteRenderer.isVisible)
-                {
-                    MasterAudio.PlaySound("sfx_player_blink");
-                }
+            }
+            // One blink sound for all the eyelids.
+            if (eyeLids.Count > 0 && baseSpriteRenderer.isVisible)
+            {
+                MasterAudio.PlaySound("sfx_player_blink");
             }
         }
     }

@@ -841,15 +841,19 @@ public class MonetizationManager : Manager {
 			eggSlots [i].skipMinutesEarned = CloudManager.Instance.LoadInt ("monetization=egg" + eggLoadIndex + "skipMinutesEarned", true);
 			eggSlots [i].skipMinutesUsed = CloudManager.Instance.LoadInt ("monetization=egg" + eggLoadIndex + "skipMinutesUsed", true);
 		}
+		// A version that does not parse as a float counts as 1, as in SetGameVersionPlayed.
+		float gameVersion;
+		if (!float.TryParse (Application.version, out gameVersion))
+			gameVersion = 1f;
 		hasRatedGameVersion = CloudManager.Instance.LoadBool ("monetization=hasRatedGameVersion", true);
 		// Flags reset only when the stored version is older than the running one and this is a
 		// first load; a reload keeps them.
-		if (latestGameVersionPlayed < float.Parse (Application.version) && !reload) {
+		if (latestGameVersionPlayed < gameVersion && !reload) {
 			hasRatedGameVersion = false;
 			CloudManager.Instance.ForceSave (hasRatedGameVersion, "monetization=hasRatedGameVersion", true);
 		}
 		hasInvitedFriends = CloudManager.Instance.LoadBool ("monetization=hasInvitedFriends", true);
-		if (latestGameVersionPlayed < float.Parse (Application.version) && !reload) {
+		if (latestGameVersionPlayed < gameVersion && !reload) {
 			hasInvitedFriends = false;
 			CloudManager.Instance.ForceSave (hasInvitedFriends, "monetization=hasInvitedFriends", true);
 		}
@@ -859,7 +863,7 @@ public class MonetizationManager : Manager {
 			isTestingCharacter = false;
 			hasOfferedSpecialThisSession = false;
 			hasLoggedInToFacebook = CloudManager.Instance.LoadBool ("monetization=hasLoggedInToFacebook", false);
-			if (latestGameVersionPlayed < float.Parse (Application.version))
+			if (latestGameVersionPlayed < gameVersion)
 				gameWasUpdated = true;
 			else 
 				gameWasUpdated = false;

@@ -19,9 +19,10 @@ public class PoolObject : MonoBehaviour {
 	}
 
 	public void Reset() {
+		// Reparented first, so the scale restored below is not recalculated by SetParent.
+		transform.SetParent(objectRoot);
 		transform.rotation = startRot;
 		transform.localScale = startScale;
-		transform.SetParent(objectRoot);
 		// Returning to the pool also deactivates the object.
 		gameObject.SetActive(false);
 	}

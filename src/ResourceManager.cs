@@ -174,9 +174,8 @@ public class ResourceManager : Manager {
     {
         ResourceRequest request = Resources.LoadAsync<GameObject>(resourceObject.resourceId);
 
-        // Waits a single frame at most, then reads the asset; a request still unfinished after
-        // that frame gives no asset yet.
-        if (!request.isDone)
+        // Waits frame by frame until the request is done, then reads the asset.
+        while (!request.isDone)
         {
             resourceObject.loading = true;
             yield return null;
@@ -189,11 +188,15 @@ public class ResourceManager : Manager {
         if(loadedResource == null)
         {
             Debug.LogError("Loaded Resource was null");
+            // Dropped from the queue and freed for reuse, so later loads go on.
+            resourceObject.active = false;
+            resourceObject.loading = false;
+            resourceLoadQueue.Dequeue();
             return;
         }
 
-        // If the target parent went inactive, nothing is instantiated, but the request is still
-        // dequeued so the queue advances.
+        // If the target parent went inactive, nothing is instantiated and the holder is freed for
+        // reuse, but the request is still dequeued so the queue advances.
         if(resourceObject.parent.gameObject.activeInHierarchy)
         {
             resourceObject.resource = Instantiate((GameObject)loadedResource);
@@ -216,6 +219,10 @@ public class ResourceManager : Manager {
             }
 
             resourceObject.onComplete(resourceObject);
+        }
+        else
+        {
+            resourceObject.active = false;
         }
         resourceObject.loading = false;
         resourceLoadQueue.Dequeue();

@@ -34,9 +34,13 @@ namespace TMPro
 
         public void Call()
         {
-            // A delegate added during Call is appended and reached in the same pass.
-            for (var current = delegates.First; current != null; current = current.Next)
+            // A delegate added during Call is appended and reached in the same pass. A delegate
+            // that removes itself leaves its node without a next one, so the next is read first.
+            for (LinkedListNode<Action> current = delegates.First, next = null; current != null; current = current.List != null ? current.Next : next)
+            {
+                next = current.Next;
                 current.Value();
+            }
         }
 
     }
@@ -69,8 +73,11 @@ namespace TMPro
 
         public void Call(A a)
         {
-            for (var current = delegates.First; current != null; current = current.Next)
+            for (LinkedListNode<Action<A>> current = delegates.First, next = null; current != null; current = current.List != null ? current.Next : next)
+            {
+                next = current.Next;
                 current.Value(a);
+            }
         }
     }
 
@@ -102,8 +109,11 @@ namespace TMPro
 
         public void Call(A a, B b)
         {
-            for (var current = delegates.First; current != null; current = current.Next)
+            for (LinkedListNode<Action<A, B>> current = delegates.First, next = null; current != null; current = current.List != null ? current.Next : next)
+            {
+                next = current.Next;
                 current.Value(a, b);
+            }
         }
     }
 }
