@@ -63,6 +63,7 @@ public class Menu : MonoBehaviour
 		// With no animations or zero lengths, the menu is reported in at once.
 		if(pushInTime == 0){
 			UIManager.Instance.MenuHasMovedIn(this);
+			transitioning = false;
 		}
 	}
 
@@ -76,6 +77,7 @@ public class Menu : MonoBehaviour
 		}
 		if(pushOutTime == 0){
 			UIManager.Instance.MenuHasMovedOut(this);
+			transitioning = false;
 		}
 	}
 

@@ -57,6 +57,8 @@ public class MenuAnimation : MonoBehaviour
 	/// </summary>
 	public float PlayAnimation(moveState state){
 		if(state == moveState.MoveIn){
+			// A move-out still waiting on its delay would hide the menu after it has moved in.
+			moveOutTimer = 0;
 			if(moveInDelay == 0){
 				myAnimator.SetBool("Active", true);
 			}else{

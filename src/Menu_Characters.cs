@@ -180,7 +180,9 @@ public class Menu_Characters : Menu
 
 	    selected = GameManager.Instance.GetSelectedCharacter(true);
 
-		// Snaps to the character GameManager reports as selected instead of the nearest one.
+		// Snaps to the character GameManager reports as selected instead of the nearest one, or a
+		// character tapped on an earlier visit.
+		forceMove = false;
 		FindSelection(true);
 
 	    UpdateAmountText();

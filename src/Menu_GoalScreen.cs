@@ -103,9 +103,9 @@ public class Menu_GoalScreen : Menu
 		for(int i=0;i<dots.Count; i++)
 		{
             // Each dot gets its share of the fill, and fillAmount clamps to the 0 to 1 range. For
-            // example, at 0.5 of 34 dots, dots 0 to 17 are full and dot 18 onward is empty. The
+            // example, at 0.5 of 34 dots, dots 0 to 16 are full and dot 17 onward is empty. The
             // fill is rounded to steps of 1/50.
-            float fill = 1 - (i - (startAlpha * dots.Count));
+            float fill = (startAlpha * dots.Count) - i;
             fill = Mathf.Round(fill * 50) / 50;
 			dots[i].fillAmount = fill;
 		}
@@ -170,7 +170,7 @@ public class Menu_GoalScreen : Menu
 				float currentAlpha = Mathf.Lerp(startAlpha, targetAlpha, normTimer);
 				for(int i=0;i<dots.Count;i++)
 				{
-					dots[i].fillAmount = 1 - (i - (currentAlpha * dots.Count));
+					dots[i].fillAmount = (currentAlpha * dots.Count) - i;
                 }
 
                 int currentScore = Mathf.RoundToInt(Mathf.Lerp(textLastScore, textCurrentScore, normTimer));

@@ -84,14 +84,14 @@ public class Menu_MainScreen_Alternative_CoundownFreeGift : Menu_MainScreen_Alte
 
 
 	public void ChangedLanguage(LanguageCode code) {
-		SetupText();
+		Setup();
 	}
 
 	private void SetupText() {
 		if((bool)MonetizationManager.Instance) {
 			baseText = Language.Get("ALTERNATIVES_TIMELEFTTOFREEGIFT").Replace("<BR>", "\n");
 			// Placeholder until the first Update draws the real countdown.
-			timeLabel.text = baseText.Replace("<TIME>", MonetizationManager.Instance.GetCoinsLeftToPrize().ToString());
+			timeLabel.text = baseText.Replace("<TIME>", string.Empty);
 		}
 
 		// Long text

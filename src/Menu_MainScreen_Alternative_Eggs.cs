@@ -227,15 +227,15 @@ public class Menu_MainScreen_Alternative_Eggs : Menu_MainScreen_Alternative
                 {
                     // timeLabel
                     string minutesString, secondsString;
-                    // Pads to two digits, e.g. 4 minutes 7 seconds shows "04:07". Minutes is the
-                    // TimeSpan component, so hours are dropped: 1h05m shows "05:..".
+                    // Pads to two digits, e.g. 4 minutes 7 seconds shows "04:07". Minutes are the
+                    // whole minutes left, so hours count in: 1h05m shows "65:..".
                     if (timeToHatch.TotalMinutes >= 10)
                     {
-                        minutesString = Mathf.FloorToInt((float)timeToHatch.Minutes).ToString();
+                        minutesString = Mathf.FloorToInt((float)timeToHatch.TotalMinutes).ToString();
                     }
                     else
                     {
-                        minutesString = "0" + Mathf.FloorToInt((float)timeToHatch.Minutes).ToString();
+                        minutesString = "0" + Mathf.FloorToInt((float)timeToHatch.TotalMinutes).ToString();
                     }
                     if (timeToHatch.Seconds >= 10)
                     {

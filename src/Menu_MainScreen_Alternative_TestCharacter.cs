@@ -67,12 +67,13 @@ public class Menu_MainScreen_Alternative_TestCharacter : Menu_MainScreen_Alterna
 		// Clear out the old characters
 		for (int i = 0; i< testCharacters.Count; ++i)
 		{
-			// Releases through the resource manager rather than destroying; characterInstance is
-			// left set, so this also runs on the next call.
+			// Releases through the resource manager rather than destroying; both references are
+			// cleared, so a later call or OnDisable does not release the slot again.
 			if (testCharacters[i].characterInstance != null)
 			{
 				ResourceManager.Instance.ResetResource(testCharacters[i].characterResource);
 				testCharacters[i].characterResource = null;
+				testCharacters[i].characterInstance = null;
 			}
 		}
 		
@@ -137,6 +138,7 @@ public class Menu_MainScreen_Alternative_TestCharacter : Menu_MainScreen_Alterna
 			{
 				ResourceManager.Instance.ResetResource(testCharacters[i].characterResource);
 				testCharacters[i].characterResource = null;
+				testCharacters[i].characterInstance = null;
 			}
 		}
 	}

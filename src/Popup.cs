@@ -76,7 +76,7 @@ public class Popup : MonoBehaviour
 			UIManager.Instance.popupFade.SetBool("active", true);
 			for(int i = 0; i < popupAnimations.Length; i++){
 				float time = popupAnimations[i].PlayAnimation(PopupAnimation.moveState.PopIn);
-				popInTime = Time.realtimeSinceStartup + time;
+				popInTime = Mathf.Max(popInTime, Time.realtimeSinceStartup + time);
 			}
 		}
 	}
@@ -87,7 +87,7 @@ public class Popup : MonoBehaviour
 		UIManager.Instance.popupFade.SetBool("active", false);
 		for(int i = 0; i < popupAnimations.Length; i++){
 			float time = popupAnimations[i].PlayAnimation(PopupAnimation.moveState.PopOut);
-			popOutTime = Time.realtimeSinceStartup + time;
+			popOutTime = Mathf.Max(popOutTime, Time.realtimeSinceStartup + time);
 		}
 	}
 }

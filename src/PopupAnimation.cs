@@ -57,6 +57,8 @@ public class PopupAnimation : MonoBehaviour
 	/// </summary>
 	public float PlayAnimation(moveState state){
 		if(state == moveState.PopIn){
+			// A pop-out still waiting on its delay would hide the popup after it has popped in.
+			popOutTimer = 0;
 			if(popInDelay == 0){
 				myAnimator.SetBool("Active", true);
 			}else{

@@ -195,6 +195,7 @@ public class Popup_MissionComplete : Popup
         RenderTexture.active = null;
         Destroy(renderTexture);
         byte[] bytes = texture.EncodeToPNG();
+        Destroy(texture);
         // Writes to the same file the highscore popup uses, so the latest capture replaces the
         // earlier one.
         System.IO.File.WriteAllBytes(filename, bytes);

@@ -164,6 +164,7 @@ public class Popup_NewHighscore : Popup
         RenderTexture.active = null;
         Destroy(renderTexture);
         byte[] bytes = texture.EncodeToPNG();
+        Destroy(texture);
         System.IO.File.WriteAllBytes(filename, bytes);
     }
 }

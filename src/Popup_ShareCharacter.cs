@@ -18,6 +18,8 @@ public class Popup_ShareCharacter : Popup
 
     private GameObject characterInstance = null;
 
+    private GameObject iconInstance = null;
+
     private string filename;
 
     private int shareFrameSkip = 0;
@@ -129,9 +131,12 @@ public class Popup_ShareCharacter : Popup
 
         ResourceManager.Instance.GetResource("Characters/" + characterToLoad.asset, characterRoot, 440.0f, Vector3.zero, true, CharacterLoaded);
 
-        // The icon is not tracked or destroyed here, so each Setup adds another instance under
-        // iconRoot.
-        GameObject iconInstance = Instantiate(Resources.Load("Backgrounds/Icon_" + characterToLoad.background.ToString(), typeof(GameObject))) as GameObject;
+        // The icon of an earlier opening is destroyed, so only one stands under iconRoot.
+        if (iconInstance)
+        {
+            Destroy(iconInstance);
+        }
+        iconInstance = Instantiate(Resources.Load("Backgrounds/Icon_" + characterToLoad.background.ToString(), typeof(GameObject))) as GameObject;
         iconInstance.transform.SetParent(iconRoot);
         iconInstance.SetLayerRecursively("Share");
         iconInstance.transform.localPosition = Vector3.zero;
@@ -216,6 +221,8 @@ public class Popup_ShareCharacter : Popup
         Destroy(renderTexture);
 
         byte[] bytes = screenShot.EncodeToPNG();
+
+        Destroy(screenShot);
 
         File.WriteAllBytes(filename, bytes);
     }

@@ -124,7 +124,7 @@ public class Popup_ShareGif : Popup
             {
                 // Fills dots left to right; e.g. progress 0.5 gives 12.5, so dots 0-11 are full,
                 // dot 12 is half full, the rest clamp to empty.
-                dots[i].fillAmount = (1.0f - (i - (value * dots.Count)));
+                dots[i].fillAmount = ((value * dots.Count) - i);
             }
         }
 

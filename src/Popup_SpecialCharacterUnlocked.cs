@@ -26,6 +26,7 @@ public class Popup_SpecialCharacterUnlocked : Popup
     private int shareFrameSkip;
     private string specialCharacterId;
     private CaptureState captureState;
+    private GameObject backgroundPreview;
 
     public override void Initialize()
     {
@@ -50,8 +51,12 @@ public class Popup_SpecialCharacterUnlocked : Popup
         nameLabel.text = "<sprite name=star><nobr> </nobr>" + Language.Get(character.id) + "<nobr> </nobr><sprite name=star>";
         ResourceManager.Instance.GetResource("Characters/" + character.asset, characterRoot, 440f, Vector3.zero, true, CharacterLoaded);
 
-        //show the background preview icon
-        GameObject backgroundPreview = (GameObject)Instantiate(Resources.Load("Backgrounds/Icon_" + character.background, typeof(GameObject)));
+        //show the background preview icon, in place of the one of an earlier opening
+        if (backgroundPreview)
+        {
+            Destroy(backgroundPreview);
+        }
+        backgroundPreview = (GameObject)Instantiate(Resources.Load("Backgrounds/Icon_" + character.background, typeof(GameObject)));
         backgroundPreview.transform.SetParent(iconRoot);
         backgroundPreview.SetLayerRecursively("Share");
         backgroundPreview.transform.localPosition = Vector3.zero;
@@ -233,6 +238,7 @@ public class Popup_SpecialCharacterUnlocked : Popup
         RenderTexture.active = null;
         GameObject.Destroy(rt);
         byte[] bytes = screenShot.EncodeToPNG();
+        GameObject.Destroy(screenShot);
         // Every share overwrites the same file, and Share attaches it by this path.
         System.IO.File.WriteAllBytes(filename, bytes);
     }

@@ -35,6 +35,7 @@ public class Popup_SpecialOffer : Popup
             if (offeredCharacters.Count < 3)
             {
                 PopOut();
+                return;
             }
 
             hasCharacters = true;
@@ -48,6 +49,15 @@ public class Popup_SpecialOffer : Popup
             characters[i].character = offeredCharacters[i];
             characters[i].characterName.text = offeredCharacters[i].name;
             ResourceManager.Instance.GetResource("Characters/" + offeredCharacters[i].asset, characters[i].characterRoot, 300f, Vector3.zero, true, CharacterLoaded);
+        }
+    }
+
+    public override void PopIn()
+    {
+        // Setup pops the offer out when fewer than three characters are left, so it stays out.
+        if (hasCharacters)
+        {
+            base.PopIn();
         }
     }
 

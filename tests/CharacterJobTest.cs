@@ -34,6 +34,8 @@ public class CharacterJobTest : JobTest
             .Replace("<AMOUNT>", "1");
         Assert.Equal(goal, UnityEngine.Object.FindObjectOfType<Popup_SpecialCharacterHelp>().goalLabel.text);
 
+        // The pirate's 200 coins are collected meanwhile, so its popup comes after the ghost's.
+        System.Array.Find(GameManager.Instance.GetBackgroundData(), data => data.background == GameManager.Background.Ocean).coinsCollected = 200;
         Run("call Popup_SpecialCharacterHelp.OnClickClose", "wait 1", "call Menu_Characters.OnClickBack", "wait 1",
             "call Menu_MainScreen.OnClickPlay", "wait 2");
         Jump(true);
@@ -42,5 +44,10 @@ public class CharacterJobTest : JobTest
 
         Assert.True(GameManager.Instance.GetCharacter("GHOST").isUnlocked);
         Assert.NotNull(UnityEngine.Object.FindObjectOfType<Popup_SpecialCharacterUnlocked>());
+
+        // The same popup, set up again, shows the pirate's background icon alone.
+        Run("call Popup_SpecialCharacterUnlocked.OnClickClose", "wait 1");
+        Assert.Contains(Language.Get("PIRATE"), UnityEngine.Object.FindObjectOfType<Popup_SpecialCharacterUnlocked>().nameLabel.text);
+        Assert.Equal(1, UnityEngine.Object.FindObjectOfType<Popup_SpecialCharacterUnlocked>().iconRoot.childCount);
     }
 }

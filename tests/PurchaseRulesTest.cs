@@ -47,4 +47,18 @@ public class PurchaseRulesTest : JobTest
         Reopen("monetization=startPackEndTime", DateTime.UtcNow.AddSeconds(-1));
         Assert.False(MonetizationManager.Instance.IsStarterPackAvailable());
     }
+
+    [Fact]
+    public void TheSpecialOfferStaysOutEachTimeFewerThanThreeCharactersAreLeft()
+    {
+        // Only the alien is left to unlock.
+        Reopen("characters=FROGUnlocked", true, "characters=OCTOPUSUnlocked", true, "characters=PENGUINUnlocked", true);
+        for (int i = 0; i < 2; i++)
+        {
+            UIManager.Instance.PopIn("POPUP_SPECIALOFFER");
+            Run("wait 1");
+            Assert.False(Shown<Popup_SpecialOffer>());
+        }
+        Assert.False(UIManager.Instance.IsAnyPopupActive());
+    }
 }

@@ -30,6 +30,10 @@ public class ShareJobsTest : JobTest
         string screenshot = Assert.Single(Directory.GetFiles(Application.persistentDataPath, "*.png"));
         Assert.Contains("Share sheet text: " + Language.Get("SHARE_CHARACTER") + ", url: , image: " + screenshot, printed);
         Assert.Equal("CHICK", GameManager.Instance.GetSharedCharacter().id);
+
+        // Opened again, it shows one icon of the character's background, not one more.
+        Run("call Popup_ShareCharacter.OnClickClose", "wait 1", "call Menu_Characters.OnClickShare", "wait 1");
+        Assert.Equal(1, UnityEngine.Object.FindObjectOfType<Popup_ShareCharacter>().iconRoot.childCount);
     }
 
     [Fact]
