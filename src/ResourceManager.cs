@@ -188,16 +188,11 @@ public class ResourceManager : Manager {
         if(loadedResource == null)
         {
             Debug.LogError("Loaded Resource was null");
-            // Dropped from the queue and freed for reuse, so later loads go on.
-            resourceObject.active = false;
-            resourceObject.loading = false;
-            resourceLoadQueue.Dequeue();
-            return;
         }
 
-        // If the target parent went inactive, nothing is instantiated and the holder is freed for
-        // reuse, but the request is still dequeued so the queue advances.
-        if(resourceObject.parent.gameObject.activeInHierarchy)
+        // With no asset, or if the target parent went inactive, nothing is instantiated and the
+        // holder is freed for reuse, but the request is still dequeued so the queue advances.
+        if(loadedResource != null && resourceObject.parent.gameObject.activeInHierarchy)
         {
             resourceObject.resource = Instantiate((GameObject)loadedResource);
             resourceObject.resource.transform.SetParent(resourceObject.animator.transform);
