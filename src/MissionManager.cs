@@ -96,37 +96,37 @@ public class MissionManager : Manager
 		}
 		string text = Language.Get(key);
 		// These mission types track running totals rather than a single score.
-		bool flag = currentMission.missionType == MissionType.jumpTotalPlatforms || currentMission.missionType == MissionType.collectCoins || currentMission.missionType == MissionType.usePowerups || currentMission.missionType == MissionType.hatchEggs;
+		bool isCounterMission = currentMission.missionType == MissionType.jumpTotalPlatforms || currentMission.missionType == MissionType.collectCoins || currentMission.missionType == MissionType.usePowerups || currentMission.missionType == MissionType.hatchEggs;
 		if (currentMission.missionType == MissionType.beatFriendsScore)
 		{
 			text = text.Replace("<FRIEND>", currentMission.friendId).Replace("<AMOUNT>", currentMission.missionTargetAmount.ToString());
 		}
-		else if (flag && !showFullMission)
+		else if (isCounterMission && !showFullMission)
 		{
-			int num;
+			int currentTotal;
 			switch (currentMission.missionType)
 			{
 			case MissionType.collectCoins:
-				num = collectedStats.collectedCoins;
+				currentTotal = collectedStats.collectedCoins;
 				break;
 			case MissionType.hatchEggs:
-				num = collectedStats.hatchedEggs;
+				currentTotal = collectedStats.hatchedEggs;
 				break;
 			case MissionType.jumpTotalPlatforms:
-				num = collectedStats.jumpedPlatforms;
+				currentTotal = collectedStats.jumpedPlatforms;
 				break;
 			default:
-				num = collectedStats.collectedPowerups;
+				currentTotal = collectedStats.collectedPowerups;
 				break;
 			}
 			// Shows how many are still needed. When exactly one is left, the "_SINGLE" text is
 			// used instead.
-			int num2 = currentMission.missionTargetAmount - num;
-			if (num2 == 1)
+			int amountLeft = currentMission.missionTargetAmount - currentTotal;
+			if (amountLeft == 1)
 			{
 				text = Language.Get(key + "_SINGLE");
 			}
-			text = text.Replace("<AMOUNT>", num2.ToString());
+			text = text.Replace("<AMOUNT>", amountLeft.ToString());
 		}
 		else
 		{
@@ -150,9 +150,9 @@ public class MissionManager : Manager
 		{
 			return;
 		}
-		bool flag = FacebookManager.Instance.IsLoggedIn() && FacebookManager.Instance.HasRealFriendScores();
+		bool hasFriendScores = FacebookManager.Instance.IsLoggedIn() && FacebookManager.Instance.HasRealFriendScores();
 		FacebookManager.ScoreEntry randomFriendScore = FacebookManager.Instance.GetRandomFriendScore();
-		List<Mission> list = new List<Mission>(missions.Count);
+		List<Mission> availableMissions = new List<Mission>(missions.Count);
 		for (int i = 0; i < missions.Count; i++)
 		{
 			// Skips the current mission so a new one always differs from it.
@@ -161,16 +161,16 @@ public class MissionManager : Manager
 				continue;
 			}
 			// Friend missions need a login, real friend scores and a friend entry to use.
-			if (missions[i].missionType == MissionType.beatFriendsScore && flag && randomFriendScore != null)
+			if (missions[i].missionType == MissionType.beatFriendsScore && hasFriendScores && randomFriendScore != null)
 			{
-				list.Add(missions[i]);
+				availableMissions.Add(missions[i]);
 			}
 			else if (missions[i].missionType == MissionType.hatchEggs)
 			{
 				// Egg missions are offered only while characters are left to unlock.
 				if (GameManager.Instance.AnyCharactersLeftToUnlock(false))
 				{
-					list.Add(missions[i]);
+					availableMissions.Add(missions[i]);
 				}
 			}
 			else if (missions[i].missionType == MissionType.beatOwnScore)
@@ -178,17 +178,17 @@ public class MissionManager : Manager
 				// Own-score missions need an existing highscore to beat.
 				if (GameManager.Instance.GetHighscore() != 0)
 				{
-					list.Add(missions[i]);
+					availableMissions.Add(missions[i]);
 				}
 			}
 			else if (missions[i].missionType != MissionType.beatFriendsScore && missions[i].missionType != MissionType.hatchEggs && missions[i].missionType != MissionType.beatOwnScore)
 			{
-				list.Add(missions[i]);
+				availableMissions.Add(missions[i]);
 			}
 		}
-		int index = UnityEngine.Random.Range(0, list.Count);
-		currentMission.missionId = list[index].missionId;
-		currentMission.missionType = list[index].missionType;
+		int index = UnityEngine.Random.Range(0, availableMissions.Count);
+		currentMission.missionId = availableMissions[index].missionId;
+		currentMission.missionType = availableMissions[index].missionType;
 		// Clears fields left over from the previous mission before the new type sets its own.
 		currentMission.friendId = string.Empty;
 		currentMission.missionTargetAmount = 0;
@@ -208,8 +208,7 @@ public class MissionManager : Manager
 			// Random.Range with ints excludes the upper bound. With a highscore of 50 it picks
 			// from 40 to 54, and the result is clamped to 10..100. With no highscore it picks from
 			// -10 to 4, so the target becomes 10.
-			int num = Mathf.Clamp(UnityEngine.Random.Range(highscore - 10, highscore + 5), 10, 100);
-			currentMission.missionTargetAmount = num;
+			currentMission.missionTargetAmount = Mathf.Clamp(UnityEngine.Random.Range(highscore - 10, highscore + 5), 10, 100);
 		}
 		else if (currentMission.missionType == MissionType.collectCoins)
 		{
@@ -250,14 +249,8 @@ public class MissionManager : Manager
 		{
 			now = now.AddDays(1.0);
 		}
-		int year = now.Year;
-		int month = now.Month;
-		int day = now.Day;
-		int hour = 0;
-		int minute = 0;
-		int second = 0;
 		// The mission window runs from midnight UTC of the chosen day to the next midnight.
-		currentMissionStart = new DateTime(year, month, day, hour, minute, second);
+		currentMissionStart = new DateTime(now.Year, now.Month, now.Day, 0, 0, 0);
 		currentMissionEnd = currentMissionStart.AddDays(1.0);
 		CloudManager.Instance.ForceSave(currentMissionStart, "mission=missionStart", true);
 		CloudManager.Instance.ForceSave(currentMissionEnd, "mission=missionEnd", true);
@@ -284,48 +277,48 @@ public class MissionManager : Manager
 			SetNewMission(false);
 			return false;
 		}
-		bool result = false;
-		bool flag = currentMission.missionType == MissionType.beatFriendsScore || currentMission.missionType == MissionType.beatOwnScore || currentMission.missionType == MissionType.beatRandomScore;
-		bool flag2 = currentMission.missionType == MissionType.collectCoins;
-		bool flag3 = currentMission.missionType == MissionType.hatchEggs;
-		bool flag4 = currentMission.missionType == MissionType.usePowerups;
-		bool flag5 = currentMission.missionType == MissionType.jumpTotalPlatforms;
-		int num = 0;
-		if (flag2)
+		bool missionCompleted = false;
+		bool isScoreMission = currentMission.missionType == MissionType.beatFriendsScore || currentMission.missionType == MissionType.beatOwnScore || currentMission.missionType == MissionType.beatRandomScore;
+		bool isCoinMission = currentMission.missionType == MissionType.collectCoins;
+		bool isEggMission = currentMission.missionType == MissionType.hatchEggs;
+		bool isPowerupMission = currentMission.missionType == MissionType.usePowerups;
+		bool isPlatformMission = currentMission.missionType == MissionType.jumpTotalPlatforms;
+		int currentTotal = 0;
+		if (isCoinMission)
 		{
 			// Only the counter for the current mission type grows. The other counters stay
 			// unchanged while it runs.
 			collectedStats.collectedCoins += coinsCollected;
-			num = collectedStats.collectedCoins;
+			currentTotal = collectedStats.collectedCoins;
 		}
-		else if (flag3)
+		else if (isEggMission)
 		{
 			collectedStats.hatchedEggs += eggsHatched;
-			num = collectedStats.hatchedEggs;
+			currentTotal = collectedStats.hatchedEggs;
 		}
-		else if (flag5)
+		else if (isPlatformMission)
 		{
 			// For platform missions the run's score is the platform count added to the total.
 			collectedStats.jumpedPlatforms += score;
-			num = collectedStats.jumpedPlatforms;
+			currentTotal = collectedStats.jumpedPlatforms;
 		}
-		else if (flag4)
+		else if (isPowerupMission)
 		{
 			collectedStats.collectedPowerups += powerupsUsed;
-			num = collectedStats.collectedPowerups;
+			currentTotal = collectedStats.collectedPowerups;
 		}
 		// Score missions need a score strictly above the target. Counter missions complete once
 		// the total reaches the target.
-		if (flag && currentMission.missionTargetAmount < score)
+		if (isScoreMission && currentMission.missionTargetAmount < score)
 		{
-			result = true;
+			missionCompleted = true;
 		}
-		else if (!flag && currentMission.missionTargetAmount <= num)
+		else if (!isScoreMission && currentMission.missionTargetAmount <= currentTotal)
 		{
-			result = true;
+			missionCompleted = true;
 		}
 		SaveStats();
-		if (result)
+		if (missionCompleted)
 		{
 			// The text is captured before SetNewMission replaces the current mission. This lets
 			// the popup show what was just completed.
@@ -355,16 +348,16 @@ public class MissionManager : Manager
 		collectedStats.collectedPowerups = CloudManager.Instance.LoadInt("mission=collectedPowerups", true);
 		collectedStats.hatchedEggs = CloudManager.Instance.LoadInt("mission=hatchedEggs", true);
 		collectedStats.jumpedPlatforms = CloudManager.Instance.LoadInt("mission=jumpedPlatforms", true);
-		string text = CloudManager.Instance.LoadString("mission=missionId", true);
-		if (!string.IsNullOrEmpty(text))
+		string savedMissionId = CloudManager.Instance.LoadString("mission=missionId", true);
+		if (!string.IsNullOrEmpty(savedMissionId))
 		{
-			currentMission.missionId = text;
+			currentMission.missionId = savedMissionId;
 			currentMission.missionType = (MissionType)CloudManager.Instance.LoadInt("mission=missionType", true);
 			currentMission.missionTargetAmount = CloudManager.Instance.LoadInt("mission=missionTargetAmount", true);
 			currentMission.missionStartAmount = CloudManager.Instance.LoadInt("mission=missionStartAmount", true);
 			currentMission.friendId = CloudManager.Instance.LoadString("mission=friendId", true);
-			// Missing dates fall back to now. An end of now is already past at line 338, so a new
-			// mission is set.
+			// Missing dates fall back to now. An end of now is already past at the check below, so a
+			// new mission is set.
 			currentMissionStart = CloudManager.Instance.LoadDateTime("mission=missionStart", DateTime.UtcNow, true);
 			currentMissionEnd = CloudManager.Instance.LoadDateTime("mission=missionEnd", DateTime.UtcNow, true);
 		}

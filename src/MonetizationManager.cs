@@ -373,7 +373,7 @@ public class MonetizationManager : Manager {
 	/// <summary>
 	/// True on every Nth play of this session, since playCount resets on each fresh load.
 	/// </summary>
-	bool GetPlayCountRandom (int plays) {
+	bool IsEveryNthPlay (int plays) {
 		return playCount % plays == 0;
 	}
 
@@ -408,7 +408,7 @@ public class MonetizationManager : Manager {
 				return null;
 			}
 		} else if (entryId == "RATE_GAME") {
-			if (!hasRatedGameVersion && GetPlayCountRandom (3) && sessionCount > 1) {
+			if (!hasRatedGameVersion && IsEveryNthPlay (3) && sessionCount > 1) {
 				entryId = "RATE_GAME";
 			} else {
 				return null;
@@ -432,19 +432,19 @@ public class MonetizationManager : Manager {
 				return null;
 			}
 		} else if (entryId == "LOGIN_WITH_FACEBOOK") {
-			if (!hasLoggedInToFacebook && GetPlayCountRandom (3) && sessionCount > 1) {
+			if (!hasLoggedInToFacebook && IsEveryNthPlay (3) && sessionCount > 1) {
 				entryId = "LOGIN_WITH_FACEBOOK";
 			} else {
 				return null;
 			}
 		} else if (entryId == "FOLLOW_US") {
-			if (!hasFollowedUs && sessionCount > 1 && GetPlayCountRandom (4) && sessionCount >1) {
+			if (!hasFollowedUs && sessionCount > 1 && IsEveryNthPlay (4) && sessionCount >1) {
 				entryId = "FOLLOW_US";
 			} else {
 				return null;
 			}
 		} else if (entryId == "INVITE_FRIENDS") {
-			if (sessionCount >= 3 && !hasInvitedFriends && GetPlayCountRandom (3) && sessionCount >1 && GameManager.Instance.IsAnyInviteServiceAvailable ()) {
+			if (sessionCount >= 3 && !hasInvitedFriends && IsEveryNthPlay (3) && sessionCount >1 && GameManager.Instance.IsAnyInviteServiceAvailable ()) {
 				entryId = "INVITE_FRIENDS";
 			} else {
 				return null;
@@ -501,8 +501,7 @@ public class MonetizationManager : Manager {
 		return testCharacterId;
 	}
 	public TimeSpan GetTimeToNextGift () {
-		TimeSpan timeToNext = nextFreeGift - DateTime.UtcNow;
-		return timeToNext;
+		return nextFreeGift - DateTime.UtcNow;
 	}
 	public int GetDaysInRowReturned () {
 		// Whole days since the streak start plus one, never below 1; the start day counts as day
@@ -653,7 +652,7 @@ public class MonetizationManager : Manager {
 		bool hasUnlockables = GameManager.Instance.CharactersLeftToUnlock (false) - GetEggsActive (true) > 0;
 		bool hasCoinsForEgg = GameManager.Instance.GetCoins() >= regularEggCost;
 		bool tutorialDone = tutorialState == TutorialState.disabled;
-		bool hasSpaceForEgg = GetEggsActive (false) < 3;
+		bool hasSpaceForEgg = GetEggsActive (false) < eggSlots.Length;
 		
 		// Counts plays where the player could buy an egg but hasn't; the reminder fires from the
 		// third such play, once per session.
@@ -828,18 +827,17 @@ public class MonetizationManager : Manager {
 		
 		for (int i = 0; i < eggSlots.Length; i++) {
 			
-			int eggLoadIndex = i;
-			string eggType = CloudManager.Instance.LoadString ("monetization=egg" + eggLoadIndex + "eggType", true);
+			string eggType = CloudManager.Instance.LoadString ("monetization=egg" + i + "eggType", true);
 			if (!string.IsNullOrEmpty (eggType))
 				eggSlots [i].eggType = (EggType) Enum.Parse (typeof(EggType), eggType);
 			else
 				eggSlots [i].eggType = EggType.empty;
 			
-			eggSlots [i].purchaseTime = CloudManager.Instance.LoadDateTime ("monetization=egg" + eggLoadIndex + "purchaseTime", DateTime.UtcNow, true);
-			eggSlots [i].eggsBought = CloudManager.Instance.LoadInt ("monetization=egg" + eggLoadIndex + "eggsBought", true);
-			eggSlots [i].eggsHatched = CloudManager.Instance.LoadInt ("monetization=egg" + eggLoadIndex + "eggsHatched", true);
-			eggSlots [i].skipMinutesEarned = CloudManager.Instance.LoadInt ("monetization=egg" + eggLoadIndex + "skipMinutesEarned", true);
-			eggSlots [i].skipMinutesUsed = CloudManager.Instance.LoadInt ("monetization=egg" + eggLoadIndex + "skipMinutesUsed", true);
+			eggSlots [i].purchaseTime = CloudManager.Instance.LoadDateTime ("monetization=egg" + i + "purchaseTime", DateTime.UtcNow, true);
+			eggSlots [i].eggsBought = CloudManager.Instance.LoadInt ("monetization=egg" + i + "eggsBought", true);
+			eggSlots [i].eggsHatched = CloudManager.Instance.LoadInt ("monetization=egg" + i + "eggsHatched", true);
+			eggSlots [i].skipMinutesEarned = CloudManager.Instance.LoadInt ("monetization=egg" + i + "skipMinutesEarned", true);
+			eggSlots [i].skipMinutesUsed = CloudManager.Instance.LoadInt ("monetization=egg" + i + "skipMinutesUsed", true);
 		}
 		// A version that does not parse as a float counts as 1, as in SetGameVersionPlayed.
 		float gameVersion;
