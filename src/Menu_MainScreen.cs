@@ -543,7 +543,7 @@ public class Menu_MainScreen : Menu {
 		GameManager.Character newSelectedCharacter = GameManager.Instance.GetSelectedCharacter();
 		// The old model is returned to the resource pool only when the selected character has
 		// changed and a model exists.
-		if(selectedCharacter != newSelectedCharacter && (bool)selectedCharacterObject) {
+		if(selectedCharacter != newSelectedCharacter && selectedCharacterObject) {
 			ResourceManager.Instance.ResetResource(selectedCharacterResource);
 			selectedCharacterResource = null;
 		}
@@ -557,7 +557,7 @@ public class Menu_MainScreen : Menu {
 
 	public void SelectedCharacterLoaded (ResourceManager.ResourceObject character) 
 	{
-		if((bool)selectedCharacterObject) {
+		if(selectedCharacterObject) {
 			ResourceManager.Instance.ResetResource(selectedCharacterResource);
 		}
 

@@ -23,7 +23,7 @@ public class Menu_MainScreen_Alternative_BuyCharacter : Menu_MainScreen_Alternat
 	/// each refresh.
 	/// </summary>
 	public override void Setup () {
-		if((bool)character) {
+		if(character) {
 			ResourceManager.Instance.ResetResource(characterResource);
 			characterResource = null;
 		}
@@ -60,7 +60,7 @@ public class Menu_MainScreen_Alternative_BuyCharacter : Menu_MainScreen_Alternat
 
 
 	private void OnDisable() {
-		if((bool)character) {
+		if(character) {
 			ResourceManager.Instance.ResetResource(characterResource);
 			characterResource = null;
 		}
@@ -99,7 +99,7 @@ public class Menu_MainScreen_Alternative_BuyCharacter : Menu_MainScreen_Alternat
 
 
 	public void ChangedLanguage(LanguageCode code) {
-		if((bool)MonetizationManager.Instance) {
+		if(MonetizationManager.Instance) {
 			SetupText();
 		}
 	}

@@ -23,7 +23,7 @@ public class Menu_MainScreen_Alternative_CoinsLeft : Menu_MainScreen_Alternative
 
 
 	public void ChangedLanguage(LanguageCode code) {
-		if((bool)MonetizationManager.Instance) {
+		if(MonetizationManager.Instance) {
 			SetupText();
 		}
 	}

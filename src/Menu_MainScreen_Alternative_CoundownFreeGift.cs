@@ -88,7 +88,7 @@ public class Menu_MainScreen_Alternative_CoundownFreeGift : Menu_MainScreen_Alte
 	}
 
 	private void SetupText() {
-		if((bool)MonetizationManager.Instance) {
+		if(MonetizationManager.Instance) {
 			baseText = Language.Get("ALTERNATIVES_TIMELEFTTOFREEGIFT").Replace("<BR>", "\n");
 			// Placeholder until the first Update draws the real countdown.
 			timeLabel.text = baseText.Replace("<TIME>", string.Empty);

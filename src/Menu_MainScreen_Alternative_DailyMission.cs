@@ -17,11 +17,11 @@ public class Menu_MainScreen_Alternative_DailyMission : Menu_MainScreen_Alternat
 
 
 	private void SetupText () {
-		if((bool)MonetizationManager.Instance) {
+		if(MonetizationManager.Instance) {
 			// Mission text is added only when MissionManager exists; otherwise only the title is
 			// shown.
 			string label = "<sprite name=medal><nobr> </nobr>" + Language.Get("ALTERNATIVES_DAILYMISSION") + "<nobr> </nobr><sprite name=medal>\n";
-			if((bool)MissionManager.Instance) {
+			if(MissionManager.Instance) {
 				label += MissionManager.Instance.GetCurrentMissionText(false, false);
 			}
 			missionLabel.text = label;
