@@ -125,8 +125,8 @@ public class BloomOptimized : MonoBehaviour
 				fastBloomMaterial.SetVector ("_Parameter", new Vector4 (blurSize * widthMod, 0.0f, threshold, intensity));
 
 				// E.g. 1920x1080 divided by 6 gives 320x180.
-				int rtW = Mathf.RoundToInt ((float)(tempTexture.width / (divider)));
-				int rtH = Mathf.RoundToInt ((float)(tempTexture.height / (divider)));
+				int rtW = Mathf.RoundToInt (tempTexture.width / divider);
+				int rtH = Mathf.RoundToInt (tempTexture.height / divider);
 
 				RenderTexture rt = RenderTexture.GetTemporary (rtW, rtH, 0, tempTexture.format);
 				rt.DiscardContents ();

@@ -193,17 +193,12 @@ public class Character : MonoBehaviour
 
         Quaternion refRot = transform.rotation;
         
-        bool playing = true;
-
-        if (GameplayManager.Instance.GetState() != GameplayState.playing)
-        {
-            playing = false;
-        }
+        bool playing = GameplayManager.Instance.GetState() == GameplayState.playing;
         
         // Tilt from world up, mapped so 0° gives 0 and 90° or more gives 1. At full tilt the spine
         // straightens, the irises reach 0.65 and the bend offsets fade out.
-        float rayOffset = Vector2.Angle(Vector3.up, u);
-        rayOffset = Mathf.InverseLerp(0, 90, rayOffset);
+        float tilt = Vector2.Angle(Vector3.up, u);
+        tilt = Mathf.InverseLerp(0, 90, tilt);
 
 		for (int i = 0; i < baseSpine.Count; i++)
 		{
@@ -213,7 +208,7 @@ public class Character : MonoBehaviour
             rot = Mathf.Clamp(rot, -6, 6);
             
             baseSpine[i].localEulerAngles = Vector3.forward * rot;
-            baseSpine[i].localRotation = Quaternion.Lerp(baseSpine[i].localRotation, Quaternion.identity, rayOffset);
+            baseSpine[i].localRotation = Quaternion.Lerp(baseSpine[i].localRotation, Quaternion.identity, tilt);
 		}
 
 
@@ -239,11 +234,11 @@ public class Character : MonoBehaviour
                     offsetMod = -offsetMod;
                 }
 
-                Vector3 z1 = spine1.right;
-                Vector3 z2 = spine2.right;
+                Vector3 boneRight = spine1.right;
+                Vector3 restRight = spine2.right;
 
-                Vector2 v1 = (z1 - z2) * 0.7f + new Vector3(offsetMod, 0);
-                Vector2 v2 = (z1 - z2) * 0.7f - new Vector3(offsetMod, 0);
+                Vector2 v1 = (boneRight - restRight) * 0.7f + new Vector3(offsetMod, 0);
+                Vector2 v2 = (boneRight - restRight) * 0.7f - new Vector3(offsetMod, 0);
 
                 p1.offset2d = -v1;
                 p2.offset2d = v2;
@@ -261,27 +256,27 @@ public class Character : MonoBehaviour
 
         partsRoot.rotation = baseSpine[baseSpine.Count - 1 - pointOffset/2].rotation;
         
-        float iris1Scale = Mathf.Lerp(leftEye.irisScale, 0.65f, rayOffset);
-        float iris2Scale = Mathf.Lerp(rightEye.irisScale, 0.65f, rayOffset);
+        float iris1Scale = Mathf.Lerp(leftEye.irisScale, 0.65f, tilt);
+        float iris2Scale = Mathf.Lerp(rightEye.irisScale, 0.65f, tilt);
         
         leftEye.iris.localScale = new Vector3(iris1Scale, iris1Scale, iris1Scale);
         rightEye.iris.localScale = new Vector3(iris2Scale, iris2Scale, iris2Scale);
 
         for (int i = 0; i < additionalEyes.Count; i++)
         {
-            float iris3Scale = Mathf.Lerp(additionalEyes[i].irisScale, 0.65f, rayOffset);
+            float iris3Scale = Mathf.Lerp(additionalEyes[i].irisScale, 0.65f, tilt);
             additionalEyes[i].iris.localScale = new Vector3(iris3Scale, iris3Scale, iris3Scale);
         }
 
-        rightEye.eye.localScale = Vector3.Lerp(vectOne, new Vector3(1.1f, 0.95f, 1f), rayOffset);
-        leftEye.eye.localScale = Vector3.Lerp(vectOne, new Vector3(1.1f, 0.95f, 1f), rayOffset);
+        rightEye.eye.localScale = Vector3.Lerp(vectOne, new Vector3(1.1f, 0.95f, 1f), tilt);
+        leftEye.eye.localScale = Vector3.Lerp(vectOne, new Vector3(1.1f, 0.95f, 1f), tilt);
         // Multiplied by 3, so the mouth reaches full size at one third of the tilt range (about
         // 30°) and stays hidden while upright.
-        mouth.localScale = Vector3.Lerp(Vector3.zero, mouthScale, rayOffset * 3);
+        mouth.localScale = Vector3.Lerp(Vector3.zero, mouthScale, tilt * 3);
        
         for (int i = 0; i < additionalEyes.Count; i++)
         {
-            additionalEyes[i].eye.localScale = Vector3.Lerp(vectOne, new Vector3(1.1f, 0.95f, 1f), rayOffset);
+            additionalEyes[i].eye.localScale = Vector3.Lerp(vectOne, new Vector3(1.1f, 0.95f, 1f), tilt);
         }
 
         Vector3 dir = (simulationPos - p);
@@ -311,7 +306,7 @@ public class Character : MonoBehaviour
 		    // halved and the shift fades out with tilt.
 		    offset = (simulationAnchor.position - simulationPos) * 0.3f;
 		    offset.y = offset.y * 0.5f;
-		    offset = Vector2.Lerp(offset, Vector2.zero, rayOffset);
+		    offset = Vector2.Lerp(offset, Vector2.zero, tilt);
 	    }
 
 	    Vector2 iris1pos = -(animOffset - leftEye.irisOffset + offset);
@@ -409,14 +404,14 @@ public class Character : MonoBehaviour
             mouth.localScale = mouthScale;
             // Fixed pose for the cannon: eyes wide and looking up, body stretched on y and z.
             // Update is skipped meanwhile, so nothing overwrites it.
-            Vector2 iris1pos = new Vector3(0, 0.15f, 0);
-            leftEye.iris.localPosition = iris1pos;
-            rightEye.iris.localPosition = iris1pos;
+            Vector2 irisPos = new Vector3(0, 0.15f, 0);
+            leftEye.iris.localPosition = irisPos;
+            rightEye.iris.localPosition = irisPos;
             transform.localScale = new Vector3(1, 1.2f, 1.2f);
 
             for(int i = 0; i < additionalEyes.Count; i++)
             {
-                additionalEyes[i].iris.localPosition = iris1pos;
+                additionalEyes[i].iris.localPosition = irisPos;
             }
         }
         else

@@ -6,15 +6,15 @@ public class CoroutinerInstance : MonoBehaviour {
 		DontDestroyOnLoad(this);
 	}
 
-	public Coroutine ProcessWork(IEnumerator iterationResult) {
-		return StartCoroutine(DestroyWhenComplete(iterationResult));
+	public Coroutine ProcessWork(IEnumerator routine) {
+		return StartCoroutine(DestroyWhenComplete(routine));
 	}
 
 	/// <summary>
 	/// Destroys the host object only after the wrapped coroutine has finished.
 	/// </summary>
-	public IEnumerator DestroyWhenComplete(IEnumerator iterationResult) {
-		yield return StartCoroutine(iterationResult);
+	public IEnumerator DestroyWhenComplete(IEnumerator routine) {
+		yield return StartCoroutine(routine);
 		Destroy(gameObject);
 	}
 }

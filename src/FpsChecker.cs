@@ -29,7 +29,7 @@ public class FpsChecker : MonoBehaviour {
 			frames++;
 			// Running mean of per-frame fps over 6 seconds; an average at or below 50 turns on
 			// energy saving.
-			currentAvgFPS += (deltaFPS - currentAvgFPS) / (float)frames;
+			currentAvgFPS += (deltaFPS - currentAvgFPS) / frames;
 			calculateTimer -= Time.deltaTime;
 			if(calculateTimer <= 0) {
 				if(currentAvgFPS <= 50) {

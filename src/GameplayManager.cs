@@ -173,13 +173,11 @@ public class GameplayManager : Manager
     {
         if (diamonds)
         {
-            int cost = (resurrects * 2) + 1;
-            return cost;
+            return (resurrects * 2) + 1;
         }
         else
         {
-            int cost = currentScore * 2;
-            return cost;
+            return currentScore * 2;
         }
 
     }

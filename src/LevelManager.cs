@@ -67,10 +67,10 @@ public class LevelManager : Manager {
             activePlatforms.Clear();
         }
 
-        UnityEngine.Object platform = (UnityEngine.Object)Resources.Load("Platforms/Platform_" + GameManager.Instance.GetCurrentBackground().ToString(), typeof(Platform));
+        UnityEngine.Object platformPrefab = Resources.Load("Platforms/Platform_" + GameManager.Instance.GetCurrentBackground().ToString(), typeof(Platform));
         for (int i = 0; i < preloadAmount; i++)
         {
-            CreatePlatform(platform);
+            CreatePlatform(platformPrefab);
         }
 
     }
@@ -96,7 +96,7 @@ public class LevelManager : Manager {
                 activePlatforms[i].SetTarget();
             }
 
-            float evaluation = Mathf.InverseLerp(0f, (float)speedDiffcultyPeak, (float)currentIndex);
+            float evaluation = Mathf.InverseLerp(0f, speedDiffcultyPeak, currentIndex);
 
             difficulty = difficultyCurve.Evaluate(evaluation);
 
@@ -118,7 +118,7 @@ public class LevelManager : Manager {
 
         for (int i = 0; i < activePlatforms.Count; i++)
         {
-            activePlatforms[i].FickedTick(3f);
+            activePlatforms[i].FixedTick(3f);
         }
     }
 
@@ -150,7 +150,7 @@ public class LevelManager : Manager {
     {
         Platform[] returnPlatforms = new Platform[amount];
 
-        int currentIndex = 0;
+        int foundCount = 0;
 
         for (int i = 0; i < activePlatforms.Count; i++)
         {
@@ -158,17 +158,17 @@ public class LevelManager : Manager {
             {
                 if (includeCurrentPlatform)
                 {
-                    returnPlatforms[currentIndex] = activePlatforms[i];
-                    currentIndex++;
+                    returnPlatforms[foundCount] = activePlatforms[i];
+                    foundCount++;
                 }
 
                 int nextIndex = i + 1;
-                while (currentIndex < amount)
+                while (foundCount < amount)
                 {
                     if (nextIndex < activePlatforms.Count)
                     {
-                        returnPlatforms[currentIndex] = activePlatforms[nextIndex];
-                        currentIndex++;
+                        returnPlatforms[foundCount] = activePlatforms[nextIndex];
+                        foundCount++;
                     }
                     else
                     {
@@ -298,10 +298,8 @@ public class LevelManager : Manager {
         }
 
         Debug.Log("Passed preload amount");
-        UnityEngine.Object platform = (UnityEngine.Object)Resources.Load("Platforms/Platform_" + GameManager.Instance.GetCurrentBackground().ToString(), typeof(Platform));
-        Platform generatedPlatform = CreatePlatform(platform);
-
-        return generatedPlatform;
+        UnityEngine.Object platformPrefab = Resources.Load("Platforms/Platform_" + GameManager.Instance.GetCurrentBackground().ToString(), typeof(Platform));
+        return CreatePlatform(platformPrefab);
 
     }
 
@@ -384,7 +382,7 @@ public class LevelManager : Manager {
             }
         }
         // Modify scale
-        float evaluation = Mathf.InverseLerp(0f, (float)(lengthDiffcultyPeak), (float)currentIndex);
+        float evaluation = Mathf.InverseLerp(0f, lengthDiffcultyPeak, currentIndex);
 
         float minMultiplier = minRandomMultiplier.Evaluate(evaluation);
         float maxMultiplier = maxRandomMultiplier.Evaluate(evaluation);
@@ -396,11 +394,11 @@ public class LevelManager : Manager {
         currentIndex++;
     }
 
-    void SpawnPowerup(Platform platform, Vector3 position, int currentIndex)
+    void SpawnPowerup(Platform platform, Vector3 position, int platformIndex)
     {
         for (int i = 0; i < powerupRanges.Count; i++)
         {
-            if ((currentIndex < powerupRanges[i].maximumScore && currentIndex > powerupRanges[i].minimumScore) || i == (powerupRanges.Count - 1))
+            if ((platformIndex < powerupRanges[i].maximumScore && platformIndex > powerupRanges[i].minimumScore) || i == (powerupRanges.Count - 1))
             {
                 int powerupsInRange = powerupRanges[i].powerups.Count;
                 int index = UnityEngine.Random.Range(0, powerupsInRange);
@@ -423,9 +421,9 @@ public class LevelManager : Manager {
         }
     }
 
-    Platform CreatePlatform(UnityEngine.Object platform)
+    Platform CreatePlatform(UnityEngine.Object prefab)
     {
-        Platform generatedPlatform = UnityEngine.Object.Instantiate(platform) as Platform;
+        Platform generatedPlatform = UnityEngine.Object.Instantiate(prefab) as Platform;
         generatedPlatform.transform.parent = transform;
         generatedPlatform.gameObject.SetActive(false);
         platforms.Add(generatedPlatform);

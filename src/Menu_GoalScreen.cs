@@ -173,13 +173,13 @@ public class Menu_GoalScreen : Menu
 					dots[i].fillAmount = (currentAlpha * dots.Count) - i;
                 }
 
-                int currentScore = Mathf.RoundToInt(Mathf.Lerp(textLastScore, textCurrentScore, normTimer));
-                amountLabel.text = currentScore + "/" + textGoalScore;
+                int shownScore = Mathf.RoundToInt(Mathf.Lerp(textLastScore, textCurrentScore, normTimer));
+                amountLabel.text = shownScore + "/" + textGoalScore;
 
-                if(lastShownScore != currentScore)
+                if(lastShownScore != shownScore)
                 {
                     MasterAudio.PlaySound("sfx_chest_increase");
-                    lastShownScore = currentScore;
+                    lastShownScore = shownScore;
                 }
 			}
 			else

@@ -403,7 +403,7 @@ public class Menu_MainScreen : Menu {
 		// Final
 		List<string> entries = MonetizationManager.Instance.GetEndscreenEntries((showEggs == false) ? 3 : 1, (showEggs == false) ? 3 : 2);
 		List<string> fallbackAlternatives = new List<string>(alternatives.Length);
-		float xOffset = 0.0f;
+		float yOffset = 0.0f;
 
 		// Timers
 		bool anyInteractable = false;
@@ -479,9 +479,9 @@ public class Menu_MainScreen : Menu {
 		// Setup each
 		for(int i = 0; i < alternatives.Length; i++) {
 			if(alternatives[i].gameObject.activeSelf) {
-				// Despite the name, this adds up entry heights; for example entries of 100 and 120
-				// give 220, times 0.45 is 99, the column's target height shift.
-				xOffset += alternatives[i].yOffset;
+				// Adds up entry heights; for example entries of 100 and 120 give 220, times 0.45
+				// is 99, the column's target height shift.
+				yOffset += alternatives[i].yOffset;
 
 				alternatives[i].Setup();
 				if(alternatives[i].interactable) {
@@ -495,8 +495,8 @@ public class Menu_MainScreen : Menu {
 
 
 		// Animate forklift
-		xOffset *= 0.45f;
-		alternativesAnchorTarget = new Vector2(0.0f, xOffset);
+		yOffset *= 0.45f;
+		alternativesAnchorTarget = new Vector2(0.0f, yOffset);
 		if(instantAnimations) {
 			offsetTransform.anchoredPosition = alternativesAnchorTarget;
 		}

@@ -72,7 +72,7 @@ public class Menu_MainScreen_Alternative_Eggs : Menu_MainScreen_Alternative
         bool enoughCoinsForRegularEgg = GameManager.Instance.GetCoins() >= MonetizationManager.Instance.regularEggCost;
         // True when the tutorial state is disabled, so the coin label only shows outside the
         // tutorial.
-        bool tutorialOn = MonetizationManager.Instance.tutorialState == MonetizationManager.TutorialState.disabled;
+        bool tutorialDone = MonetizationManager.Instance.tutorialState == MonetizationManager.TutorialState.disabled;
         videoAvailable = AdManager.Instance.IsRewardedVideoAvailable();
 
         // Egg instances survive repeated Setup calls and are only destroyed in OnDisable, so
@@ -138,7 +138,7 @@ public class Menu_MainScreen_Alternative_Eggs : Menu_MainScreen_Alternative
             eggs[i].buyButton.SetActive(charactersLeftToUnlock);
             // The trailing newline and no-break space keep the coin sprite attached to the number.
             eggs[i].buyWithCoinsLabel.text = Language.Get("ALTERNATIVES_BUYCHARACTER_COST").Replace("<COST>", MonetizationManager.Instance.regularEggCost.ToString() + "<nobr> </nobr><sprite name=coin>\n");
-            eggs[i].buyWithCoinsLabel.gameObject.SetActive(enoughCoinsForRegularEgg && tutorialOn);
+            eggs[i].buyWithCoinsLabel.gameObject.SetActive(enoughCoinsForRegularEgg && tutorialDone);
             
             eggs[i].videoButton.SetActive(videoAvailable);
             // Diamond skip is offered only when no rewarded video is ready, so exactly one skip

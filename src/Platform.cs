@@ -133,7 +133,7 @@ public class Platform : MonoBehaviour
 	/// Physics-step entry point; Tick runs per frame. lastPos captured here is what UpdateVisuals
 	/// interpolates from.
 	/// </summary>
-	public void FickedTick (float speed)
+	public void FixedTick (float speed)
     {
         UpdateMovement(speed);
 	}
@@ -426,17 +426,17 @@ public class Platform : MonoBehaviour
         }
 
         // int Random.Range excludes the upper bound: with (2, 5) this yields 2 to 4.
-        int randomNr = Random.Range((int)propRandomAmount.x, (int)propRandomAmount.y);
+        int propCount = Random.Range((int)propRandomAmount.x, (int)propRandomAmount.y);
         // InverseLerp(200, 70, index) is 1 for index 70 and below, 0 for 200 and above, in between
         // otherwise; CeilToInt turns any positive value into 1, so props drop to zero only at
         // index 200 or more, then the floor below gives 1.
-        randomNr = randomNr * Mathf.CeilToInt(Mathf.InverseLerp(200, 70, platformIndex));
-        if (randomNr < 1)
+        propCount = propCount * Mathf.CeilToInt(Mathf.InverseLerp(200, 70, platformIndex));
+        if (propCount < 1)
         {
-            randomNr = 1;
+            propCount = 1;
         }
 
-        for (int i = 0; i < randomNr; i++)
+        for (int i = 0; i < propCount; i++)
         {
             // The same prop can be drawn more than once; it is just repositioned, so fewer
             // distinct props may end up shown.
@@ -444,7 +444,7 @@ public class Platform : MonoBehaviour
             Prop prop = props[randomProp];
 
             // Props wider than the platform are skipped, so the shown count can be lower than
-            // randomNr.
+            // propCount.
             if (prop.sprite.bounds.size.x > platformWidth)
             {
                 continue;
@@ -497,31 +497,29 @@ public class Platform : MonoBehaviour
 
     void SetupSize(float newSize, bool fixedUpdate)
     {
-        float randomEndSize = endsSize;
-    
         // Middle length is the total minus both end caps. With ends 0.3 and size 0.5, the middle
         // would be -0.1, so it is set to 0 and the ends shrink to 1 - 0.2 = 0.8.
-        float sizeTo09 = newSize - randomEndSize * 2;
-        float sizeTo05 = 1;
+        float middleLength = newSize - endsSize * 2;
+        float endScale = 1;
 
-        if (sizeTo09 < 0)
+        if (middleLength < 0)
         {
-            sizeTo09 = -sizeTo09 * 2;
-            sizeTo05 = 1 - sizeTo09;
-            sizeTo09 = 0;
+            middleLength = -middleLength * 2;
+            endScale = 1 - middleLength;
+            middleLength = 0;
         }
 
         if (fixedUpdate)
         {
             platformCollider.size = new Vector2(newSize, platformCollider.size.y);
-            physicsMiddle.localScale = new Vector3(sizeTo09 * sizeMultiplier, 1, 1);
+            physicsMiddle.localScale = new Vector3(middleLength * sizeMultiplier, 1, 1);
         }
         else
         {
-            middle.localScale = new Vector3(sizeTo09 * sizeMultiplier, 1, 1);
+            middle.localScale = new Vector3(middleLength * sizeMultiplier, 1, 1);
 
-            rightSprite.transform.localScale = new Vector3(sizeTo05, 1, 1);
-            leftSprite.transform.localScale = new Vector3(sizeTo05, 1, 1);
+            rightSprite.transform.localScale = new Vector3(endScale, 1, 1);
+            leftSprite.transform.localScale = new Vector3(endScale, 1, 1);
 
             rightSprite.transform.position = rightAnchor.position;
             leftSprite.transform.position = leftAnchor.position;

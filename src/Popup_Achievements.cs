@@ -63,18 +63,18 @@ public class Popup_Achievements : Popup
 		
 		int achievementsEarned = 0;
 		
-		List<GameServiceManager.Achievement> acheivements = GameServiceManager.Instance.achievements;
+		List<GameServiceManager.Achievement> achievements = GameServiceManager.Instance.achievements;
 		for (int i = 0; i < entries.Length; ++i)
 		{
-			entries[i].Setup(acheivements[i]);
+			entries[i].Setup(achievements[i]);
 			
-			if (acheivements[i].isUnlocked)
+			if (achievements[i].isUnlocked)
 			{
 				achievementsEarned ++;
 			}
 		}
 		
-		completedLabel.text = Language.Get("POPUP_ACHIEVEMENTS_AMOUNT").Replace("<AMOUNT>", achievementsEarned + "/" + acheivements.Count);
+		completedLabel.text = Language.Get("POPUP_ACHIEVEMENTS_AMOUNT").Replace("<AMOUNT>", achievementsEarned + "/" + achievements.Count);
 	}
 	
 	public void OnClickNativeAchievement()

@@ -25,7 +25,7 @@ public class Popup_Language : Popup
         base.Initialize();
 
         // Converted to a string so it can be compared with the names GetLanguages returns.
-        string defaultLanguage = Language.CurrentLanguage().ToString();
+        string currentLanguage = Language.CurrentLanguage().ToString();
 
         languages = Language.GetLanguages();
         for (int i = 0; i < languages.Length; i++)
@@ -49,7 +49,7 @@ public class Popup_Language : Popup
         // If the current language is not in the list, no button is dimmed.
         for (int i = 0; i < languages.Length; i++)
         {
-            if(languages[i] == defaultLanguage)
+            if(languages[i] == currentLanguage)
             {
                 ToggleButtons(i);
                 break;

@@ -146,9 +146,9 @@ public class Popup_Leaderboard : Popup
         {
             if (playerEntry == entries[i])
             {
-                List<string> usersToInvite = new List<string>();
-                usersToInvite.Add(entries[i].playerId);
-                FacebookManager.Instance.ShareToFriends(usersToInvite, null);
+                List<string> usersToMessage = new List<string>();
+                usersToMessage.Add(entries[i].playerId);
+                FacebookManager.Instance.ShareToFriends(usersToMessage, null);
             }
         }
     }

@@ -56,9 +56,9 @@ public class Popup_MissionComplete : Popup
 
         // Scales from a 1536-pixel reference width, for example 768 wide gives 0.5, a 500-pixel
         // square, and a 105-pixel upward shift.
-        float divider = (Screen.width / 1536.0f);
-        int captureSize = Mathf.RoundToInt(1000 * divider);
-        captureState.SetState(CaptureState.State.highscore, new Rect(Screen.width * 0.5f - captureSize * 0.5f, Screen.height * 0.5f - captureSize * 0.5f - (210 * divider), captureSize, captureSize));
+        float scale = (Screen.width / 1536.0f);
+        int captureSize = Mathf.RoundToInt(1000 * scale);
+        captureState.SetState(CaptureState.State.highscore, new Rect(Screen.width * 0.5f - captureSize * 0.5f, Screen.height * 0.5f - captureSize * 0.5f - (210 * scale), captureSize, captureSize));
 
         prizeLabel.text = Language.Get("MISSION_COMPLETE_PRIZE").Replace("<AMOUNT>", (50.0f * MonetizationManager.Instance.coinMultiplier).ToString() + "<nobr> </nobr><sprite name=coin>");
         prizeLabel.gameObject.SetActive(true);

@@ -119,7 +119,7 @@ public class Popup_ShareCharacter : Popup
 
         // Sizes the capture square against a 1536-pixel-wide reference; e.g. a 768-wide screen
         // gives ratio 0.5 and a 500-pixel square, centred on screen.
-        float ratio = (float)Screen.width / 1536f;
+        float ratio = Screen.width / 1536f;
 
         int finalSize = Mathf.RoundToInt(1000.0f * ratio);
 

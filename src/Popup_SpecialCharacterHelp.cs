@@ -206,9 +206,9 @@ public class Popup_SpecialCharacterHelp : Popup
             }
             else if (character.specialCharacterRequirements.requirementType == GameManager.SpecialRequirement.Highscore)
             {
-                string name = Language.Get(character.specialCharacterRequirements.requirementId.ToUpper());
+                string characterName = Language.Get(character.specialCharacterRequirements.requirementId.ToUpper());
                 string amount = character.specialCharacterRequirements.requirementAmount.ToString();
-                string goalString = Language.Get("POPUP_SPECIALCHARACTERHELP_HIGHSCOREGOAL").Replace("<CHARACTER>", name).Replace("<AMOUNT>", amount);
+                string goalString = Language.Get("POPUP_SPECIALCHARACTERHELP_HIGHSCOREGOAL").Replace("<CHARACTER>", characterName).Replace("<AMOUNT>", amount);
 
                 goalLabel.text = goalString;
 

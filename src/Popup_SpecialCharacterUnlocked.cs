@@ -38,10 +38,10 @@ public class Popup_SpecialCharacterUnlocked : Popup
     public override void Setup()
     {
         // The capture square scales with screen width against a 1536-pixel reference and is
-        // centred on screen. For example, a 1080-wide screen gives an aspect of 0.703, so size is
+        // centred on screen. For example, a 1080-wide screen gives a scale of 0.703, so size is
         // 703 pixels.
-        float aspect = (float)Screen.width / 1536f;
-        int size = Mathf.RoundToInt(1000 * aspect);
+        float scale = Screen.width / 1536f;
+        int size = Mathf.RoundToInt(1000 * scale);
         captureState.SetState(CaptureState.State.character, new Rect((Screen.width * 0.5f) - (size * 0.5f), (Screen.height * 0.5f) - (size * 0.5f), size, size));
 
         specialCharacterId = GameManager.Instance.GetSpecialCharacterUnlockId();
@@ -61,7 +61,7 @@ public class Popup_SpecialCharacterUnlocked : Popup
         backgroundPreview.SetLayerRecursively("Share");
         backgroundPreview.transform.localPosition = Vector3.zero;
         backgroundPreview.transform.localScale = Vector3.one;
-        backgroundPreview.gameObject.SetActive(true);
+        backgroundPreview.SetActive(true);
 
         // Runs only when a logo is assigned. It also sets shareFrameSkip to 0, which cancels a
         // share still pending from an earlier opening.
@@ -120,9 +120,9 @@ public class Popup_SpecialCharacterUnlocked : Popup
         }
         else if (character.specialCharacterRequirements.requirementType == GameManager.SpecialRequirement.Highscore)
         {
-            string background = Language.Get(character.specialCharacterRequirements.requirementId.ToUpper());
+            string characterName = Language.Get(character.specialCharacterRequirements.requirementId.ToUpper());
             string amount = character.specialCharacterRequirements.requirementAmount.ToString();
-            string unlockReason = Language.Get("POPUP_SPECIALCHARACTERHELP_HIGHSCOREGOAL_EARNED").Replace("<CHARACTER>", background).Replace("<AMOUNT>", amount);
+            string unlockReason = Language.Get("POPUP_SPECIALCHARACTERHELP_HIGHSCOREGOAL_EARNED").Replace("<CHARACTER>", characterName).Replace("<AMOUNT>", amount);
 
             unlockLabel.text = unlockReason;
         }

@@ -87,29 +87,29 @@ public class UIManager : Manager {
     {
         Instance = this;
         // Finds menus and popups once at startup; ones created later are never managed.
-        Menu[] tempMenus = FindObjectsOfType<Menu>();
-        Popup[] tempPopups = FindObjectsOfType<Popup>();
-        menus = new menuObject[tempMenus.Length];
-        popups = new popupObject[tempPopups.Length];
-        for (int i = 0; i < tempMenus.Length; i++)
+        Menu[] foundMenus = FindObjectsOfType<Menu>();
+        Popup[] foundPopups = FindObjectsOfType<Popup>();
+        menus = new menuObject[foundMenus.Length];
+        popups = new popupObject[foundPopups.Length];
+        for (int i = 0; i < foundMenus.Length; i++)
         {
-            menuObject tempObject = new menuObject();
-            tempObject.menu = tempMenus[i];
-            tempObject.root = tempObject.menu.gameObject;
-            tempObject.menuID = tempObject.menu.menuID;
-            tempObject.root.SetActive(false);
-            tempObject.menu.Initialize();
-            menus[i] = tempObject;
+            menuObject menuEntry = new menuObject();
+            menuEntry.menu = foundMenus[i];
+            menuEntry.root = menuEntry.menu.gameObject;
+            menuEntry.menuID = menuEntry.menu.menuID;
+            menuEntry.root.SetActive(false);
+            menuEntry.menu.Initialize();
+            menus[i] = menuEntry;
         }
-        for (int i = 0; i < tempPopups.Length; i++)
+        for (int i = 0; i < foundPopups.Length; i++)
         {
-            popupObject tempObject = new popupObject();
-            tempObject.popup = tempPopups[i];
-            tempObject.root = tempObject.popup.gameObject;
-            tempObject.popupID = tempObject.popup.popupID;
-            tempObject.root.SetActive(false);
-            tempObject.popup.Initialize();
-            popups[i] = tempObject;
+            popupObject popupEntry = new popupObject();
+            popupEntry.popup = foundPopups[i];
+            popupEntry.root = popupEntry.popup.gameObject;
+            popupEntry.popupID = popupEntry.popup.popupID;
+            popupEntry.root.SetActive(false);
+            popupEntry.popup.Initialize();
+            popups[i] = popupEntry;
         }
     }
 
