@@ -26,7 +26,7 @@ public class AchievementBanner : MonoBehaviour
         if(achievementQueue.Count > 0){
             // Coins start from the lower-right area of the screen (viewport 0.9, 0.1) at the
             // camera's near plane.
-            Vector2 startPos = (Vector2)(uiCamera.ViewportToWorldPoint(new Vector3(0.9f, 0.1f, uiCamera.nearClipPlane)));
+            Vector2 startPos = uiCamera.ViewportToWorldPoint(new Vector3(0.9f, 0.1f, uiCamera.nearClipPlane));
             // The achievement on screen stays at index 0 until AchievementShown removes it, so
             // this pays for that one.
             GameManager.Instance.ChangeCoins(achievementQueue[0].value, true, startPos, 1f, false);

@@ -40,7 +40,7 @@ public class CaptureState : MonoBehaviour {
 		// centred on screen.
 		float scaleFactor = (float)Screen.width / 1536;
 		int captureSize = Mathf.RoundToInt(1000 * scaleFactor);
-		captureCamera.pixelRect = new Rect((Screen.width * 0.5f) - (float)captureSize * 0.5f, (Screen.height * 0.5f) - (float)captureSize * 0.5f, (float)captureSize, (float)captureSize);
+		captureCamera.pixelRect = new Rect((Screen.width * 0.5f) - captureSize * 0.5f, (Screen.height * 0.5f) - captureSize * 0.5f, captureSize, captureSize);
 
 		gifCaptureCamera.pixelRect = new Rect (0, 0, Screen.width, Screen.height);
 	}

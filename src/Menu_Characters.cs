@@ -113,25 +113,25 @@ public class Menu_Characters : Menu
 			characterRoot.transform.SetParent(charactersRoot);
 			characterRoot.transform.localScale = Vector3.one;
 			characterRoot.transform.localPosition = Vector3.zero;
-			CharacterInstance characterTemplate = new CharacterInstance();
-			characterTemplate.character = characterTypes[i];
-			characterTemplate.characterRoot = characterRoot.AddComponent<RectTransform>();
+			CharacterInstance characterInstance = new CharacterInstance();
+			characterInstance.character = characterTypes[i];
+			characterInstance.characterRoot = characterRoot.AddComponent<RectTransform>();
             var indicator = Instantiate(indicatorTemplate);
             indicator.transform.SetParent(indicatorTemplate.transform.parent);
             indicator.transform.localScale = Vector3.one;
             characterIndicators[i] = indicator;
-			characterTemplate.lockedIcon = Instantiate(lockedIconTemplate);
-			characterTemplate.lockedSprite = characterTemplate.lockedIcon.GetComponentInChildren<SpriteRenderer>(true);
-			characterTemplate.lockedIcon.SetParent(characterTemplate.characterRoot);
-			characterTemplate.lockedIcon.localScale = Vector3.one;
-			characterTemplate.lockedIcon.localPosition = Vector3.zero;
+			characterInstance.lockedIcon = Instantiate(lockedIconTemplate);
+			characterInstance.lockedSprite = characterInstance.lockedIcon.GetComponentInChildren<SpriteRenderer>(true);
+			characterInstance.lockedIcon.SetParent(characterInstance.characterRoot);
+			characterInstance.lockedIcon.localScale = Vector3.one;
+			characterInstance.lockedIcon.localPosition = Vector3.zero;
 
-            characterTemplate.loadingAnimator = Instantiate(loadingAnimatorTemplate);
-            characterTemplate.loadingAnimator.SetParent(characterTemplate.characterRoot);
+            characterInstance.loadingAnimator = Instantiate(loadingAnimatorTemplate);
+            characterInstance.loadingAnimator.SetParent(characterInstance.characterRoot);
             // The loading spinner starts at zero scale; LateTick grows it only while the slot is
             // loading.
-            characterTemplate.loadingAnimator.localScale = Vector3.zero;
-            characterTemplate.loadingAnimator.localPosition = new Vector3(0, unselectedOffset, 0);
+            characterInstance.loadingAnimator.localScale = Vector3.zero;
+            characterInstance.loadingAnimator.localPosition = new Vector3(0, unselectedOffset, 0);
 
             Button button = characterRoot.AddComponent<Button>();
 			// A fully transparent Image gives the Button a raycast target so taps on the empty
@@ -140,13 +140,13 @@ public class Menu_Characters : Menu
 			image.color = new Color(0, 0, 0, 0);
 			// Captures the instance, not the transform, so the click sees whichever model is
 			// loaded at tap time; a null transform is ignored by OnClickCharacter.
-			button.onClick.AddListener(() => { OnClickCharacter(characterTemplate.characterTransform); });
+			button.onClick.AddListener(() => { OnClickCharacter(characterInstance.characterTransform); });
 
             Menu_Character_Indicator.CharacterState state = GetIndicatorState(characterTypes[i]);
 
 			characterIndicators[i].Setup(characterTypes[i].characterColor, state);
 
-			characters.Add(characterTemplate);
+			characters.Add(characterInstance);
 		}
         
         loadingAnimatorTemplate.gameObject.SetActive(false);
@@ -323,12 +323,12 @@ public class Menu_Characters : Menu
             // Loads or releases this slot's model depending on its distance from the selection.
             CheckCharacters(i);
 
-            CharacterInstance template = characters[i];
+            CharacterInstance characterInstance = characters[i];
 
-            if (template.characterTransform)
+            if (characterInstance.characterTransform)
             {
                 Vector2 scrollCenter = scrollRect.transform.position;
-                distanceCheck = template.characterRoot.position;
+                distanceCheck = characterInstance.characterRoot.position;
                 scrollCenter.y = 0;
                 distanceCheck.y = 0;
 
@@ -339,30 +339,30 @@ public class Menu_Characters : Menu
                 float targetScale = Mathf.Lerp(characterSelectedScale, characterUnSelectedScale, distance);
                 Vector3 targetOffset = new Vector3(0, Mathf.Lerp(selectedOffset, unselectedOffset, distance), 0);
 
-                template.characterTransform.localPosition = targetOffset;
-                template.resource.resource.transform.localScale = new Vector3(targetScale, targetScale, targetScale);
+                characterInstance.characterTransform.localPosition = targetOffset;
+                characterInstance.resource.resource.transform.localScale = new Vector3(targetScale, targetScale, targetScale);
 
-                if (!template.character.isUnlocked)
+                if (!characterInstance.character.isUnlocked)
                 {
-                    template.lockedIcon.localPosition = template.characterTransform.localPosition;
+                    characterInstance.lockedIcon.localPosition = characterInstance.characterTransform.localPosition;
                     // The lock icon follows the model's scale divided by 1000, e.g. 600 gives 0.6.
-                    template.lockedIcon.localScale = Vector3.one * (targetScale * 0.001f);
+                    characterInstance.lockedIcon.localScale = Vector3.one * (targetScale * 0.001f);
                 }
             }
             else
             {
-                template.lockedIcon.localScale = Vector3.zero;
+                characterInstance.lockedIcon.localScale = Vector3.zero;
             }
 
-            if (template.loading)
+            if (characterInstance.loading)
             {
-                template.loadingAnimator.localScale = Vector3.Lerp(template.loadingAnimator.localScale, Vector3.one * 0.7f, Time.deltaTime * 10);
-                template.loadingAnimator.Rotate(new Vector3(0, 0, -120 * Time.deltaTime));
+                characterInstance.loadingAnimator.localScale = Vector3.Lerp(characterInstance.loadingAnimator.localScale, Vector3.one * 0.7f, Time.deltaTime * 10);
+                characterInstance.loadingAnimator.Rotate(new Vector3(0, 0, -120 * Time.deltaTime));
             }
             else
             {
-                if(template.loadingAnimator.localScale != Vector3.zero)
-                    template.loadingAnimator.localScale = Vector3.Lerp(template.loadingAnimator.localScale, Vector3.zero, Time.deltaTime * 10);
+                if(characterInstance.loadingAnimator.localScale != Vector3.zero)
+                    characterInstance.loadingAnimator.localScale = Vector3.Lerp(characterInstance.loadingAnimator.localScale, Vector3.zero, Time.deltaTime * 10);
             }
         }
 
@@ -577,29 +577,29 @@ public class Menu_Characters : Menu
             }
         }
 
-        CharacterInstance template = characters[index];
-        template.resource = characterResource;
-        template.characterAnimation = characterResource.resource.GetComponent<Character>();
+        CharacterInstance characterInstance = characters[index];
+        characterInstance.resource = characterResource;
+        characterInstance.characterAnimation = characterResource.resource.GetComponent<Character>();
 
-        template.characterAnimation.SetToUILayer("UI");
+        characterInstance.characterAnimation.SetToUILayer("UI");
         characterResource.resource.SetLayerRecursively("UI");
 
-        template.characterTransform = characterResource.root;
-        template.resource.resource.transform.localPosition = Vector3.zero;
+        characterInstance.characterTransform = characterResource.root;
+        characterInstance.resource.resource.transform.localPosition = Vector3.zero;
 
         if (!characterTypes[index].isUnlocked)
         {
 			// Special characters that are not coin-doublers get the alternate locked look.
-			template.characterAnimation.SetToLocked(template.character.isSpecialCharacter && !template.character.isCoinMultiplierCharacter);
+			characterInstance.characterAnimation.SetToLocked(characterInstance.character.isSpecialCharacter && !characterInstance.character.isCoinMultiplierCharacter);
 
-            template.lockedIcon.localPosition = template.characterTransform.localPosition;
-            template.lockedIcon.localScale = Vector3.one * (characterSelectedScale * 0.001f);
+            characterInstance.lockedIcon.localPosition = characterInstance.characterTransform.localPosition;
+            characterInstance.lockedIcon.localScale = Vector3.one * (characterSelectedScale * 0.001f);
 
-			template.lockedIcon.gameObject.SetActive(true);
+			characterInstance.lockedIcon.gameObject.SetActive(true);
         }
 		else
 		{
-			template.lockedIcon.gameObject.SetActive(false);
+			characterInstance.lockedIcon.gameObject.SetActive(false);
 		}
 	}
 
@@ -685,7 +685,7 @@ public class Menu_Characters : Menu
                 // Slots farther than 5000 units are never chosen; if none is closer, slot 0 is
                 // selected.
                 float minimumDistance = 5000;
-                int definedIndex = 0;
+                int closestIndex = 0;
 
                 for (int i = 0; i < characters.Count; i++)
                 {
@@ -694,11 +694,11 @@ public class Menu_Characters : Menu
                     if (distance < minimumDistance)
                     {
                         minimumDistance = distance;
-                        definedIndex = i;
+                        closestIndex = i;
                     }
                 }
 
-                selectedCharacterIndex = definedIndex;
+                selectedCharacterIndex = closestIndex;
             }
         }
 

@@ -32,9 +32,9 @@ public class Menu_Continue : Menu
 
         // True only before any resurrect this run, so the free ad revive is offered at most once
         // per run.
-        var hasDoneFirstAttemptAtRunAlready = GameplayManager.Instance.GetResurrects() == 0;
+        var noResurrectYet = GameplayManager.Instance.GetResurrects() == 0;
         var hasAdAvailable = AdManager.Instance.IsRewardedVideoAvailable();
-        var showAdAlternative = hasDoneFirstAttemptAtRunAlready && hasAdAvailable;
+        var showAdAlternative = noResurrectYet && hasAdAvailable;
 
         adAlternative.SetActive(showAdAlternative);
 

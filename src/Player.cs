@@ -293,7 +293,7 @@ public class Player : MonoBehaviour
         {
             Destroy(character.gameObject);
         }
-        GameObject instance = Instantiate(model) as GameObject;
+        GameObject instance = Instantiate(model);
         instance.transform.SetParent(transform, false);
         instance.SetActive(true);
         character = instance.GetComponent<Character>();

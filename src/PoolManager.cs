@@ -102,10 +102,10 @@ public class PoolManager : Manager {
             {
                 for (int iii = 0; iii < pools[i].prefabs[ii].preloadAmount; iii++)
                 {
-                    PoolObject temp = Instantiate(pools[i].prefabs[ii].prefab);
-                    temp.transform.SetParent(pools[i].root);
-                    temp.Setup();
-                    pools[i].prefabs[ii].inPool.Add(temp);
+                    PoolObject instance = Instantiate(pools[i].prefabs[ii].prefab);
+                    instance.transform.SetParent(pools[i].root);
+                    instance.Setup();
+                    pools[i].prefabs[ii].inPool.Add(instance);
                 }
             }
         }
@@ -125,12 +125,12 @@ public class PoolManager : Manager {
                 {
                     if (prefabName == pools[i].prefabs[ii].name)
                     {
-                        PoolObject temp = Instantiate(pools[i].prefabs[ii].prefab);
-                        temp.transform.SetParent(pools[i].root);
-                        temp.Setup();
-                        temp.gameObject.SetActive(false);
-                        pools[i].prefabs[ii].inPool.Add(temp);
-                        return temp;
+                        PoolObject instance = Instantiate(pools[i].prefabs[ii].prefab);
+                        instance.transform.SetParent(pools[i].root);
+                        instance.Setup();
+                        instance.gameObject.SetActive(false);
+                        pools[i].prefabs[ii].inPool.Add(instance);
+                        return instance;
                     }
                 }
             }
@@ -177,16 +177,16 @@ public class PoolManager : Manager {
         }
         // Reached both for a known prefab whose instances are all active and for an unknown name;
         // only the second yields null.
-        PoolObject tempObject = ExtendPool(type, prefabName);
-        if (tempObject != null)
+        PoolObject pooledObject = ExtendPool(type, prefabName);
+        if (pooledObject != null)
         {
             if (parent != null)
             {
-                tempObject.transform.SetParent(parent);
+                pooledObject.transform.SetParent(parent);
             }
-            tempObject.transform.position = position;
-            tempObject.gameObject.SetActive(true);
-            return tempObject;
+            pooledObject.transform.position = position;
+            pooledObject.gameObject.SetActive(true);
+            return pooledObject;
         }
         else
         {

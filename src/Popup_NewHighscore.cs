@@ -51,9 +51,9 @@ public class Popup_NewHighscore : Popup
 
         // The same capture rectangle as the mission popup, scaled from a 1536-pixel reference
         // width.
-        float divider = (Screen.width / 1536.0f);
-        int captureSize = Mathf.RoundToInt(1000 * divider);
-        captureState.SetState(CaptureState.State.highscore, new Rect(Screen.width * 0.5f - captureSize * 0.5f, Screen.height * 0.5f - captureSize * 0.5f - (210 * divider), captureSize, captureSize));
+        float scale = (Screen.width / 1536.0f);
+        int captureSize = Mathf.RoundToInt(1000 * scale);
+        captureState.SetState(CaptureState.State.highscore, new Rect(Screen.width * 0.5f - captureSize * 0.5f, Screen.height * 0.5f - captureSize * 0.5f - (210 * scale), captureSize, captureSize));
 
         frame.Setup();
 
@@ -110,7 +110,7 @@ public class Popup_NewHighscore : Popup
         if (!rendered)
         {
             Camera captureCamera = captureState.GetCaptureCamera(false);
-            Rect originalSize = captureCamera.pixelRect;
+            Rect originalRect = captureCamera.pixelRect;
             logo.SetActive(true);
             shareLabel.SetActive(false);
 
@@ -118,7 +118,7 @@ public class Popup_NewHighscore : Popup
             TakeScreenshot();
             logo.SetActive(false);
             shareLabel.SetActive(true);
-            captureCamera.pixelRect = originalSize;
+            captureCamera.pixelRect = originalRect;
             shareFrameSkip = 2;
         }
         else

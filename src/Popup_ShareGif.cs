@@ -112,19 +112,19 @@ public class Popup_ShareGif : Popup
 
         if (saving)
         {
-            float value = Recorder.Instance.GetProgress();
+            float progress = Recorder.Instance.GetProgress();
 
             // While preprocessing, the dots stay empty whatever the recorder reports.
             if (processing)
             {
-                value = 0.0f;
+                progress = 0.0f;
             }
 
             for (int i = 0; i < dots.Count; ++i)
             {
                 // Fills dots left to right; e.g. progress 0.5 gives 12.5, so dots 0-11 are full,
                 // dot 12 is half full, the rest clamp to empty.
-                dots[i].fillAmount = ((value * dots.Count) - i);
+                dots[i].fillAmount = ((progress * dots.Count) - i);
             }
         }
 

@@ -152,18 +152,18 @@ public class PushManager : Manager {
         {
             // Two reminders per daily gift: one 8 hours and one 20 hours after it becomes
             // available. A gift ready in 2 hours fires at 10 and 22 hours from now.
-            TimeSpan time = new TimeSpan(8, 0, 0);
-            TimeSpan time2 = new TimeSpan(20, 0, 0);
+            TimeSpan firstReminder = new TimeSpan(8, 0, 0);
+            TimeSpan secondReminder = new TimeSpan(20, 0, 0);
             TimeSpan dateFromNow = dailyGiftTimer - DateTime.UtcNow;
             if(specialGift)
             {
-                AddMessage(PushType.dailyGift, (long)dateFromNow.Add(time).TotalSeconds, Language.Get("PUSH_DAILYGIFT_SPECIAL"), Language.Get("PUSH_ACTION_COLLECT"));
+                AddMessage(PushType.dailyGift, (long)dateFromNow.Add(firstReminder).TotalSeconds, Language.Get("PUSH_DAILYGIFT_SPECIAL"), Language.Get("PUSH_ACTION_COLLECT"));
             }
             else
             {
-                AddMessage(PushType.dailyGift, (long)dateFromNow.Add(time).TotalSeconds, Language.Get("PUSH_DAILYGIFT"), Language.Get("PUSH_ACTION_COLLECT"));
+                AddMessage(PushType.dailyGift, (long)dateFromNow.Add(firstReminder).TotalSeconds, Language.Get("PUSH_DAILYGIFT"), Language.Get("PUSH_ACTION_COLLECT"));
             }
-            AddMessage(PushType.dailyGift, (long)dateFromNow.Add(time2).TotalSeconds, Language.Get("PUSH_DAILYGIFT_REMINDER"), Language.Get("PUSH_ACTION_COLLECT"));
+            AddMessage(PushType.dailyGift, (long)dateFromNow.Add(secondReminder).TotalSeconds, Language.Get("PUSH_DAILYGIFT_REMINDER"), Language.Get("PUSH_ACTION_COLLECT"));
         }
 
         //eggs

@@ -70,11 +70,11 @@ public class Recorder : Manager
         if (State == RecorderState.Recording)
         {
             frameTimer += Time.deltaTime;
-            if (frameTimer >= GetFps())
+            if (frameTimer >= GetFrameDelay())
             {
                 // A long frame drops the frames it missed instead of catching up.
-                frameTimer -= GetFps();
-                if (frameTimer > GetFps())
+                frameTimer -= GetFrameDelay();
+                if (frameTimer > GetFrameDelay())
                 {
                     frameTimer = 0;
                 }
@@ -157,7 +157,7 @@ public class Recorder : Manager
     }
 
     // Seconds between two frames
-    public float GetFps()
+    public float GetFrameDelay()
     {
         return 1.0f / framesPerSecond;
     }
@@ -228,7 +228,7 @@ public class Recorder : Manager
 
         // One frame a tick, so the progress shows; the last share is the encoding itself.
         GifAnimationFrame[] gifFrames = new GifAnimationFrame[pixels.Count];
-        TimeSpan delay = TimeSpan.FromSeconds(GetFps());
+        TimeSpan delay = TimeSpan.FromSeconds(GetFrameDelay());
         for (int i = 0; i < pixels.Count; i++)
         {
             gifFrames[i] = new GifAnimationFrame(ToRgb(pixels[i], width, height), delay);

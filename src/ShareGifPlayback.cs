@@ -8,7 +8,7 @@ using UnityEngine.UI;
 public class ShareGifPlayback : MonoBehaviour {
     RawImage image;
     RenderTexture[] gifTextures;
-    float fps;
+    float frameDelay;
 
     int currentIndex;
     float timer;
@@ -22,7 +22,7 @@ public class ShareGifPlayback : MonoBehaviour {
     {
         if (Recorder.Instance)
         {
-            fps = Recorder.Instance.GetFps();
+            frameDelay = Recorder.Instance.GetFrameDelay();
             gifTextures = Recorder.Instance.GetFrames();
 
             float aspect = Recorder.Instance.GetAspect();
@@ -30,8 +30,8 @@ public class ShareGifPlayback : MonoBehaviour {
             // For example, 0.75 shows the lower 75%.
             image.uvRect = new Rect(0, 0, 1, aspect);
 
-            // fps is used as the delay in seconds between frames; the timer counts down from it.
-            timer = fps;
+            // The timer counts down from the delay in seconds between frames.
+            timer = frameDelay;
         }
     }
 
@@ -40,7 +40,7 @@ public class ShareGifPlayback : MonoBehaviour {
         // Refreshes the frames and delay on enable, but not uvRect or the timer.
         if (Recorder.Instance)
         {
-            fps = Recorder.Instance.GetFps();
+            frameDelay = Recorder.Instance.GetFrameDelay();
             gifTextures = Recorder.Instance.GetFrames();
         }
     }
@@ -57,7 +57,7 @@ public class ShareGifPlayback : MonoBehaviour {
                 if (currentIndex >= gifTextures.Length)
                     currentIndex = 0;
                 image.texture = gifTextures[currentIndex];
-                timer = fps;
+                timer = frameDelay;
             }
         }
     }

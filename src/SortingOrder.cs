@@ -8,7 +8,7 @@ public class SortingOrder : MonoBehaviour {
 	SkinnedMeshRenderer skinnedMeshRenderer;
 	MeshRenderer meshRenderer;
 	LineRenderer lineRenderer;
-	ParticleSystem particleRenderer;
+	ParticleSystem particles;
 	TextMeshProUGUI labelRenderer;
 
 	/// <summary>
@@ -19,7 +19,7 @@ public class SortingOrder : MonoBehaviour {
 		skinnedMeshRenderer = GetComponent<SkinnedMeshRenderer>();
 		meshRenderer = GetComponent<MeshRenderer>();
 		lineRenderer = GetComponent<LineRenderer>();
-		particleRenderer = GetComponent<ParticleSystem>();
+		particles = GetComponent<ParticleSystem>();
 
 		if(meshRenderer != null) {
 			meshRenderer.sortingLayerName = sortLayer;
@@ -30,10 +30,10 @@ public class SortingOrder : MonoBehaviour {
 		} else if (lineRenderer != null) {
 			lineRenderer.sortingLayerName = sortLayer;
 			lineRenderer.sortingOrder = sortOrder;
-		} else if (particleRenderer != null) {
+		} else if (particles != null) {
 			// Particle systems are sorted through the Renderer on the same object.
-			particleRenderer.GetComponent<Renderer>().sortingLayerName = sortLayer;
-			particleRenderer.GetComponent<Renderer>().sortingOrder = sortOrder;
+			particles.GetComponent<Renderer>().sortingLayerName = sortLayer;
+			particles.GetComponent<Renderer>().sortingOrder = sortOrder;
 		}	
 	}
 }

@@ -13,7 +13,7 @@ public class Timer : MonoBehaviour {
 	Vector3 targetOffset;
 	Animator timerAnimator;
 	float timer = 0;
-	float startTime;
+	float totalTime;
 	bool movingOut = false;
 
 	void Awake() {
@@ -44,7 +44,7 @@ public class Timer : MonoBehaviour {
 
 		if (frame.isVisible) {
 			// Fill snaps to steps of 1/20, e.g. 2.3 seconds left of 5 gives 0.46, shown as 0.45.
-			progress.fillAmount = Mathf.Round(Mathf.InverseLerp(0,startTime, timer) * 20f) / 20f;
+			progress.fillAmount = Mathf.Round(Mathf.InverseLerp(0,totalTime, timer) * 20f) / 20f;
 		}
 
 		if (target) {
@@ -60,7 +60,7 @@ public class Timer : MonoBehaviour {
 		targetOffset = offset;
 		gameObject.SetActive(true);
 		yPosition = Mathf.RoundToInt(platform.position.y);
-		startTime = duration;
+		totalTime = duration;
 		timer = duration;
 		target = platform;
 		movingOut = false;
